@@ -1,0 +1,1012 @@
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Security;
+
+internal partial class Module
+{
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern void delete(void* p0);
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern void* memmove(void* p0, void* p1, uint p2);
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern void DestroyLockit(std._Lockit* p0);
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    [SpecialName]
+    public static unsafe extern std._Lockit* ConstructLockit(std._Lockit* p0, int p1);
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern void* @new(uint p0);
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern void ThrowLengthError(std._String_base* p0);
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern void __CxxUnregisterExceptionObject(void* p0, int p1);
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern void _CxxThrowException(void* p0, _s__ThrowInfo* p1);
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern int __CxxRegisterExceptionObject(void* p0, void* p1);
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern int __CxxQueryExceptionSize();
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern int __CxxDetectRethrow(void* p0);
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern int __CxxExceptionFilter(void* p0, void* p1, int p2, void* p3);
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern void ThrowOutOfRange(std._String_base* p0);
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern void FPDFBitmap_Destroy(void* p0);
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void FPDF_DestroyLibrary();
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern void ReportError(int p0, sbyte* p1);
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern uint FPDF_GetLastError();
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    [return: MarshalAs(UnmanagedType.U1)]
+    public static unsafe extern bool CreateBitmap(Atalasoft.Imaging.Codec.Pdf.FoxitLibrary* p0, void** p1, int p2, int p3, int p4, void* p5, int p6);
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    [return: MarshalAs(UnmanagedType.U1)]
+    public static unsafe extern bool RenderToBitmap(Atalasoft.Imaging.Codec.Pdf.FoxitLibrary* p0, void* p1, void** p2, int p3, int p4, int p5, int p6, int p7);
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern void FPDF_GetPageBox(void* p0, sbyte* p1, float* p2, float* p3, float* p4, float* p5);
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern int FPDF_IsSingleImagePage(void* p0);
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern int FPDF_GetPageRotate(void* p0);
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern void FPDF_FreeMemory(void* p0);
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern void FPDF_GetNextImage(void* p0, void** p1, tagBITMAPINFO** p2, int* p3, void** p4, int* p5, float* p6);
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern void* FPDF_GetImageStartPos(void* p0);
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern int FPDF_GetPageColorType(void* p0);
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern void FPDF_ClosePage(void* p0);
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern void* FPDF_LoadPage(void* p0, int p1);
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern void FreeBuffer(void* p0);
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern void* AllocateBuffer(uint p0);
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern uint FPDF_GetMetaText(void* p0, sbyte* p1, void* p2, uint p3);
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void ReportOutOfMemory();
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern int _DllMainCRTStartup(void* p0, uint p1, void* p2);
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void Sleep(uint p0);
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern int InterlockedExchange(int* p0, int p1);
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern uint GetCurrentThreadId();
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern void FPDF_UnlockDLL(sbyte* p0, sbyte* p1);
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern void FPDF_InitLibrary(void* p0);
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern HINSTANCE__* GetModuleHandleA(sbyte* p0);
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern void FPDF_CloseDocument(void* p0);
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern int FPDF_GetPageCount(void* p0);
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern double FPDF_GetPageWidth(void* p0);
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern double FPDF_GetPageHeight(void* p0);
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern void* FPDF_LoadCustomDocument(FPDF_FILEACCESS* p0, sbyte* p1);
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void InitializeRuntime();
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern uint strlen(sbyte* p0);
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern int DeleteDC(HDC__* p0);
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern int GetDeviceCaps(HDC__* p0, int p1);
+
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern HDC__* CreateDCA(sbyte* p0, sbyte* p1, sbyte* p2, _devicemodeA* p3);
+
+    public static unsafe sbyte* What(std.exception* h)
+    {
+        // The message pointer is the 4-byte value stored at offset 4 of the exception object.
+        return (sbyte*)*(int*)(((byte*)h) + 4);
+    }
+
+    public static unsafe void DestroyException(std.exception* h)
+    {
+    }
+
+    public static unsafe void AssignChar(sbyte* _Left, sbyte* _Right)
+    {
+        *_Left = *_Right;
+    }
+
+    public static unsafe sbyte* MoveChars(sbyte* _First1, sbyte* _First2, uint _Count)
+    {
+        // memmove is used so that overlapping source and destination ranges still copy correctly.
+        return (sbyte*)memmove(_First1, _First2, _Count);
+    }
+
+    [SpecialName]
+    public static unsafe std.a* CopyAllocator(std.a* h, std.a* _Right)
+    {
+        return h;
+    }
+
+    /// <summary>
+    /// This is a move: the pointer-sized value is taken and the source is zeroed, so only one of
+    /// the two objects owns it.
+    /// </summary>
+    [SpecialName]
+    public static unsafe std._Timevec* ConstructTimevec(std._Timevec* h, std._Timevec* _Right)
+    {
+        *(int*)h = *(int*)_Right;
+        *(int*)_Right = 0;
+        return h;
+    }
+
+    /// <summary>
+    /// The same move rule applies to assignment. The source is left zeroed, and any value the
+    /// target held before is overwritten without being released.
+    /// </summary>
+    public static unsafe std._Timevec* AssignTimevec(std._Timevec* h, std._Timevec* _Right)
+    {
+        *(int*)h = *(int*)_Right;
+        *(int*)_Right = 0;
+        return h;
+    }
+
+    /// <summary>
+    /// The target receives the same pointer-sized value as the source, and that value is then
+    /// passed to fa.
+    /// </summary>
+    [SpecialName]
+    public static unsafe std.locale* ConstructLocale(std.locale* h, std.locale* _Right)
+    {
+        int _Tmp = *(int*)_Right;
+
+        *(int*)h = _Tmp;
+        fa(_Tmp);
+        return h;
+    }
+
+    /// <summary>
+    /// The target starts in the empty inline state before the copy, so nothing is freed by mistake.
+    /// The range 0 to uint.MaxValue asks for the whole of the source.
+    /// </summary>
+    [SpecialName]
+    public static unsafe std.c* ConstructString(std.c* h, std.c* _Right)
+    {
+        *(int*)(((byte*)h) + 24) = 15;
+        *(int*)(((byte*)h) + 20) = 0;
+        *(sbyte*)(((byte*)h) + 4) = (sbyte)0;
+        fe(h, _Right, (uint)0, uint.MaxValue);
+        return h;
+    }
+
+    public static unsafe uint Size(std.c* h)
+    {
+        return (uint)*(int*)(((byte*)h) + 20);
+    }
+
+    public static unsafe sbyte* CStr(std.c* h)
+    {
+        int h1;
+
+        // A capacity of 16 or more means the characters live in a heap block whose pointer is
+        // stored at offset 4. Below that, offset 4 is the inline buffer itself, which holds up to
+        // 15 characters plus the terminator.
+        if (16 <= (uint)*(int*)(((byte*)h) + 24))
+        {
+            h1 = *(int*)(((byte*)h) + 4);
+        }
+        else
+        {
+            h1 = (int)h + 4;
+        }
+        return (sbyte*)h1;
+    }
+
+    [SpecialName]
+    public static unsafe std.k* ConstructStringValue(std.k* h, std.j* _Al)
+    {
+        return h;
+    }
+
+    [SpecialName]
+    public static unsafe std.j* ConstructCharAllocator(std.j* h, std.j* _Right)
+    {
+        return h;
+    }
+
+    public static unsafe sbyte* Data(std.c* h)
+    {
+        int h1;
+
+        if (16 <= (uint)*(int*)(((byte*)h) + 24))
+        {
+            h1 = *(int*)(((byte*)h) + 4);
+        }
+        else
+        {
+            h1 = (int)h + 4;
+        }
+        return (sbyte*)h1;
+    }
+
+    public static unsafe void DeallocateChars(std.j* h, sbyte* _Ptr, uint _Count)
+    {
+        delete(_Ptr);
+    }
+
+    public static unsafe uint MaxSize(std.c* h)
+    {
+        return uint.MaxValue - 1;
+    }
+
+    public static unsafe sbyte* AllocateChars(std.j* h, uint _Count)
+    {
+        return (sbyte*)@new(_Count);
+    }
+
+    public static unsafe uint CharAllocatorMaxSize(std.j* h)
+    {
+        return uint.MaxValue;
+    }
+
+    public static unsafe sbyte* AllocateCharArray(uint _Count, sbyte* _Tag)
+    {
+        return (sbyte*)@new(_Count);
+    }
+
+    /// <summary>
+    /// The guard stores only the address of the bitmap handle slot, not the handle, so it sees a
+    /// handle written into that slot later.
+    /// </summary>
+    [SpecialName]
+    public static unsafe Atalasoft.Imaging.Codec.Pdf.BitmapGuard* ConstructBitmapGuard(Atalasoft.Imaging.Codec.Pdf.BitmapGuard* h, void** bm)
+    {
+        *(int*)h = (int)bm;
+        return h;
+    }
+
+    [SpecialName]
+    public static unsafe Atalasoft.Imaging.Codec.Pdf.FoxitLibrary* ConstructFoxitLibrary(Atalasoft.Imaging.Codec.Pdf.FoxitLibrary* h)
+    {
+        return h;
+    }
+
+    /// <summary>
+    /// Destroying this object tears down the whole engine library, not one document.
+    /// </summary>
+    public static unsafe void DestroyFoxitLibrary(Atalasoft.Imaging.Codec.Pdf.FoxitLibrary* h)
+    {
+        FPDF_DestroyLibrary();
+    }
+
+    /// <summary>
+    /// The handle h is not used. The call goes through the stream-library wrapper obtained from
+    /// ha(), which takes the shared lock.
+    /// </summary>
+    public static unsafe void CloseDocument(Atalasoft.Imaging.Codec.Pdf.FoxitLibrary* h, void* pdf)
+    {
+        StreamCloseDocument(ha(), pdf);
+    }
+
+    public static unsafe void* LoadPage(Atalasoft.Imaging.Codec.Pdf.FoxitLibrary* h, void* pdf, int frameIndex)
+    {
+        return StreamLoadPage(ha(), pdf, frameIndex);
+    }
+
+    public static unsafe void ClosePage(Atalasoft.Imaging.Codec.Pdf.FoxitLibrary* h, void* pdfPage)
+    {
+        StreamClosePage(ha(), pdfPage);
+    }
+
+    public static unsafe int GetPageCount(Atalasoft.Imaging.Codec.Pdf.FoxitLibrary* h, void* pdf)
+    {
+        return StreamGetPageCount(ha(), pdf);
+    }
+
+    public static unsafe double GetPageWidth(Atalasoft.Imaging.Codec.Pdf.FoxitLibrary* h, void* pdfPage)
+    {
+        return StreamGetPageWidth(ha(), pdfPage);
+    }
+
+    public static unsafe double GetPageHeight(Atalasoft.Imaging.Codec.Pdf.FoxitLibrary* h, void* pdfPage)
+    {
+        return StreamGetPageHeight(ha(), pdfPage);
+    }
+
+    /// <summary>
+    /// PDF page sizes are in points, 72 per inch, so pixels = resolution * points / 72, truncated
+    /// toward zero. At 300 dpi a 612-point width gives 2550 pixels, and a 100-point width at 96 dpi
+    /// gives 133.33, which becomes 133.
+    /// </summary>
+    public static int ToPixels(double coord, int resolution)
+    {
+        return (int)((((double)resolution) * coord) * (1.0 / 72));
+    }
+
+    /// <summary>
+    /// Each field is scaled and truncated on its own, so x + w in pixels can be one less than the
+    /// truncated right edge. At 96 dpi, Left 1 and Width 1 give x 1 and w 1, but Right 2 would give
+    /// 2.
+    /// </summary>
+    public static unsafe void BoundsToPixels(System.Drawing.RectangleF bounds, int resolution, int* x, int* y, int* w, int* h)
+    {
+        double r = (double)resolution;
+
+        *x = (int)((bounds.Left * r) * (1.0 / 72));
+        *y = (int)((bounds.Top * r) * (1.0 / 72));
+        *w = (int)((bounds.Width * r) * (1.0 / 72));
+        *h = (int)((bounds.Height * r) * (1.0 / 72));
+    }
+
+    /// <summary>
+    /// Width and height are read separately, each under its own lock, then scaled by resolution /
+    /// 72 and truncated. A 612 x 792 point page at 150 dpi gives 1275 x 1650 pixels.
+    /// </summary>
+    public static unsafe void GetPageSizeInPixels(Atalasoft.Imaging.Codec.Pdf.FoxitLibrary* i, void* pdfPage, int resolution, int* w, int* h)
+    {
+        double height, width;
+
+        width = StreamGetPageWidth(ha(), pdfPage);
+        height = StreamGetPageHeight(ha(), pdfPage);
+        double res = (double)resolution;
+
+        *w = (int)((res * width) * (1.0 / 72));
+        *h = (int)((res * height) * (1.0 / 72));
+    }
+
+    /// <summary>
+    /// The shared lock is held across load, render and close, so another thread cannot close or
+    /// reuse the page while it is being rendered. A page index that fails to load yields null
+    /// rather than an exception.
+    /// </summary>
+    public static unsafe Atalasoft.Imaging.IxvedexImage RenderPage(Atalasoft.Imaging.Codec.Pdf.FoxitLibrary* h, void* pdf, int frameIndex, System.Drawing.Drawing2D.SmoothingMode smoothingMode, int resolution)
+    {
+        // Enter and Exit both call FoxitMonitor.Get, so it must return the same object on every
+        // call, or Exit would release a lock this thread never took.
+        System.Threading.Monitor.Enter(Atalasoft.Imaging.Codec.Pdf.FoxitMonitor.Get());
+        try
+        {
+            void* pdfPage = FPDF_LoadPage(pdf, frameIndex);
+
+            if (((int)pdfPage) != 0)
+            {
+                Atalasoft.Imaging.IxvedexImage ixvedexImage = gl(h, pdfPage, smoothingMode, resolution);
+
+                // The page is closed only after the image has been built from it, and the image is
+                // returned afterwards.
+                FPDF_ClosePage(pdfPage);
+                return ixvedexImage;
+            }
+            return null;
+        }
+        finally
+        {
+            System.Threading.Monitor.Exit(Atalasoft.Imaging.Codec.Pdf.FoxitMonitor.Get());
+        }
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    public static unsafe bool IsSingleImagePage(Atalasoft.Imaging.Codec.Pdf.FoxitLibrary* h, void* pdfPage)
+    {
+        System.Threading.Monitor.Enter(Atalasoft.Imaging.Codec.Pdf.FoxitMonitor.Get());
+        try
+        {
+            // Any nonzero value from the engine counts as true.
+            return 0 != FPDF_IsSingleImagePage(pdfPage);
+        }
+        finally
+        {
+            System.Threading.Monitor.Exit(Atalasoft.Imaging.Codec.Pdf.FoxitMonitor.Get());
+        }
+    }
+
+    public static unsafe int GetPageRotation(Atalasoft.Imaging.Codec.Pdf.FoxitLibrary* h, void* pdfPage)
+    {
+        System.Threading.Monitor.Enter(Atalasoft.Imaging.Codec.Pdf.FoxitMonitor.Get());
+        try
+        {
+            return FPDF_GetPageRotate(pdfPage);
+        }
+        finally
+        {
+            System.Threading.Monitor.Exit(Atalasoft.Imaging.Codec.Pdf.FoxitMonitor.Get());
+        }
+    }
+
+    /// <summary>
+    /// Only 1, 4, 8, 24 and 32 bits per pixel are mapped. Any other depth, including 0 or 16,
+    /// throws IncompatiblePixelFormatException.
+    /// </summary>
+    public static unsafe Atalasoft.Imaging.PixelFormat GetPixelFormat(Atalasoft.Imaging.Codec.Pdf.FoxitLibrary* h, int bitsPerPixel)
+    {
+        switch (bitsPerPixel)
+        {
+            case 1:
+                return Atalasoft.Imaging.PixelFormat.Pixel1bppIndexed;
+            case 4:
+                return Atalasoft.Imaging.PixelFormat.Pixel4bppIndexed;
+            case 8:
+                return Atalasoft.Imaging.PixelFormat.Pixel8bppIndexed;
+            case 24:
+                return Atalasoft.Imaging.PixelFormat.Pixel24bppBgr;
+            case 32:
+                return Atalasoft.Imaging.PixelFormat.Pixel32bppBgr;
+        }
+        throw new Atalasoft.Imaging.IncompatiblePixelFormatException();
+    }
+
+    public static unsafe void Tidy(std.c* h)
+    {
+        // Only a heap buffer is freed, because the inline buffer is part of the object. The reset
+        // then restores the empty state: capacity 15, size 0 and a terminator in the inline
+        // buffer.
+        if (16 <= (uint)*(int*)(((byte*)h) + 24))
+        {
+            delete((void*)*(int*)(((byte*)h) + 4));
+        }
+        *(int*)(((byte*)h) + 24) = 15;
+        *(int*)(((byte*)h) + 20) = 0;
+        *(sbyte*)(((byte*)h) + 4) = (sbyte)0;
+    }
+
+    public static unsafe sbyte* MyPtr(std.c* h)
+    {
+        int h1;
+
+        if (16 <= (uint)*(int*)(((byte*)h) + 24))
+        {
+            h1 = *(int*)(((byte*)h) + 4);
+        }
+        else
+        {
+            h1 = (int)h + 4;
+        }
+        return (sbyte*)h1;
+    }
+
+    [SpecialName]
+    public static unsafe Atalasoft.Imaging.Codec.Pdf.FoxitStreamLibrary* ConstructFoxitStreamLibrary(Atalasoft.Imaging.Codec.Pdf.FoxitStreamLibrary* h)
+    {
+        return h;
+    }
+
+    /// <summary>
+    /// Destroying this object also tears down the whole engine library.
+    /// </summary>
+    public static unsafe void DestroyFoxitStreamLibrary(Atalasoft.Imaging.Codec.Pdf.FoxitStreamLibrary* h)
+    {
+        FPDF_DestroyLibrary();
+    }
+
+    /// <summary>
+    /// Closing the document, loading a page and closing a page are all serialized on the same
+    /// monitor that RenderPage uses.
+    /// </summary>
+    public static unsafe void StreamCloseDocument(Atalasoft.Imaging.Codec.Pdf.FoxitStreamLibrary* h, void* pdf)
+    {
+        System.Threading.Monitor.Enter(Atalasoft.Imaging.Codec.Pdf.FoxitMonitor.Get());
+        try
+        {
+            FPDF_CloseDocument(pdf);
+        }
+        finally
+        {
+            System.Threading.Monitor.Exit(Atalasoft.Imaging.Codec.Pdf.FoxitMonitor.Get());
+        }
+    }
+
+    public static unsafe void* StreamLoadPage(Atalasoft.Imaging.Codec.Pdf.FoxitStreamLibrary* h, void* pdf, int frameIndex)
+    {
+        System.Threading.Monitor.Enter(Atalasoft.Imaging.Codec.Pdf.FoxitMonitor.Get());
+        try
+        {
+            return FPDF_LoadPage(pdf, frameIndex);
+        }
+        finally
+        {
+            System.Threading.Monitor.Exit(Atalasoft.Imaging.Codec.Pdf.FoxitMonitor.Get());
+        }
+    }
+
+    public static unsafe void StreamClosePage(Atalasoft.Imaging.Codec.Pdf.FoxitStreamLibrary* h, void* pdfPage)
+    {
+        System.Threading.Monitor.Enter(Atalasoft.Imaging.Codec.Pdf.FoxitMonitor.Get());
+        try
+        {
+            FPDF_ClosePage(pdfPage);
+        }
+        finally
+        {
+            System.Threading.Monitor.Exit(Atalasoft.Imaging.Codec.Pdf.FoxitMonitor.Get());
+        }
+    }
+
+    public static unsafe int StreamGetPageCount(Atalasoft.Imaging.Codec.Pdf.FoxitStreamLibrary* h, void* pdf)
+    {
+        return FPDF_GetPageCount(pdf);
+    }
+
+    public static unsafe double StreamGetPageWidth(Atalasoft.Imaging.Codec.Pdf.FoxitStreamLibrary* h, void* pdfPage)
+    {
+        return FPDF_GetPageWidth(pdfPage);
+    }
+
+    public static unsafe double StreamGetPageHeight(Atalasoft.Imaging.Codec.Pdf.FoxitStreamLibrary* h, void* pdfPage)
+    {
+        return FPDF_GetPageHeight(pdfPage);
+    }
+
+    /// <summary>
+    /// The empty state is capacity 15, size 0 and a zero byte at offset 4. CStr, Data and MyPtr
+    /// then return the inline buffer, which reads as an empty C string.
+    /// </summary>
+    [SpecialName]
+    public static unsafe std.c* ConstructString(std.c* h)
+    {
+        *(int*)(((byte*)h) + 24) = 15;
+        *(int*)(((byte*)h) + 20) = 0;
+        *(sbyte*)(((byte*)h) + 4) = (sbyte)0;
+        return h;
+    }
+
+    public static unsafe std.c* Append(std.c* h, sbyte _Ch)
+    {
+        return hk(h, 1, _Ch);
+    }
+
+    [SpecialName]
+    public static unsafe std.j* ConstructCharAllocator(std.j* h)
+    {
+        return h;
+    }
+
+    public static unsafe uint StringLength(sbyte* _First)
+    {
+        return strlen(_First);
+    }
+
+    public static unsafe sbyte* LogicErrorWhat(std.logic_error* h)
+    {
+        // The message text is a string object stored at offset 8 of the logic_error.
+        return CStr((std.c*)(((byte*)h) + 8));
+    }
+
+    /// <summary>
+    /// The buffer is freed and all three slots are zeroed. When bit 0 of i is set, the vector
+    /// object itself is also deleted, and the returned pointer must then not be used.
+    /// </summary>
+    public static unsafe void* DeleteVector(std.m* h, uint i)
+    {
+        uint h1 = (uint)*(int*)(((byte*)h) + 4);
+        if (h1 != 0)
+        {
+            delete((void*)h1);
+        }
+        *(int*)(((byte*)h) + 4) = 0;
+        *(int*)(((byte*)h) + 8) = 0;
+        *(int*)(((byte*)h) + 12) = 0;
+        if ((i & 1) != 0)
+        {
+            delete(h);
+        }
+        return h;
+    }
+
+    /// <summary>
+    /// Zeroing the slots after the delete leaves a vector that reads as empty, so calling this
+    /// again does not free the same block twice.
+    /// </summary>
+    public static unsafe void DestroyVector(std.m* h)
+    {
+        uint h1 = (uint)*(int*)(((byte*)h) + 4);
+        if (h1 != 0)
+        {
+            delete((void*)h1);
+        }
+        *(int*)(((byte*)h) + 4) = 0;
+        *(int*)(((byte*)h) + 8) = 0;
+        *(int*)(((byte*)h) + 12) = 0;
+    }
+
+    /// <summary>
+    /// The size is (last - first) / 4, because elements are 4-byte pointers; 0x1000 and 0x1010 give
+    /// 4. A null first pointer means no buffer, so the size is 0.
+    /// </summary>
+    public static unsafe uint VectorSize(std.m* h)
+    {
+        uint h1 = (uint)*(int*)(((byte*)h) + 4);
+        int ptr;
+
+        if (h1 == 0)
+        {
+            ptr = 0;
+        }
+        else
+        {
+            ptr = (int)((int)(*(int*)(((byte*)h) + 8) - h1) >> 2);
+        }
+        return (uint)ptr;
+    }
+
+    /// <summary>
+    /// The length comes from strlen, so _Ptr must be a zero-terminated string.
+    /// </summary>
+    public static unsafe std.c* AssignString(std.c* h, sbyte* _Ptr)
+    {
+        uint _Count = strlen(_Ptr);
+
+        return fe(h, _Ptr, _Count);
+    }
+
+    public static unsafe std.m.iterator* Begin(std.m* h, std.m.iterator* _Iter)
+    {
+        *(int*)_Iter = *(int*)(((byte*)h) + 4);
+        return _Iter;
+    }
+
+    public static unsafe void TidyVector(std.m* h)
+    {
+        uint h1 = (uint)*(int*)(((byte*)h) + 4);
+        if (h1 != 0)
+        {
+            delete((void*)h1);
+        }
+        *(int*)(((byte*)h) + 4) = 0;
+        *(int*)(((byte*)h) + 8) = 0;
+        *(int*)(((byte*)h) + 12) = 0;
+    }
+
+    [SpecialName]
+    public static unsafe std.ab* ConstructVectorValue(std.ab* h, std.aa* _Al)
+    {
+        return h;
+    }
+
+    [SpecialName]
+    public static unsafe std.aa* ConstructPointerAllocator(std.aa* h)
+    {
+        return h;
+    }
+
+    public static unsafe void** Dereference(std.m.iterator* h)
+    {
+        return (void**)(*(int*)h);
+    }
+
+    /// <summary>
+    /// The three slots at offsets 4, 8 and 12 are cleared first, so a capacity of 0 returns false
+    /// with an empty, freeable vector.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    public static unsafe bool Buy(std.m* h, uint _Capacity)
+    {
+        *(int*)(((byte*)h) + 4) = 0;
+        *(int*)(((byte*)h) + 8) = 0;
+        *(int*)(((byte*)h) + 12) = 0;
+        if (_Capacity == 0)
+        {
+            return false;
+        }
+        else
+        {
+            // 1073741823 is the largest count whose size in bytes, count * 4 = 4294967292, still
+            // fits in a uint. Larger counts are passed to ir before anything is allocated.
+            if (1073741823U < _Capacity)
+            {
+                ir(h);
+            }
+            uint h1;
+            int ptr;
+
+            h1 = _Capacity * 4;
+            // The first and last pointers both start at the new block, and the end pointer is 4 *
+            // capacity bytes past it. A capacity of 3 at address 0x1000 gives an end of 0x100C.
+            ptr = (int)@new(h1);
+            *(int*)(((byte*)h) + 4) = ptr;
+            *(int*)(((byte*)h) + 8) = ptr;
+            *(int*)(((byte*)h) + 12) = (int)(h1 + ptr);
+            return true;
+        }
+    }
+
+    public static unsafe void Destroy(std.m* h, void** _First, void** _Last)
+    {
+    }
+
+    public static unsafe void** FillElements(std.m* h, void** _Ptr, uint _Count, void** _Val)
+    {
+        std._Scalar_ptr_iterator_tag _Secret = default(std._Scalar_ptr_iterator_tag);
+
+        UninitializedFill((void**)_Ptr, _Count, _Val, (std.aa*)h, _Secret);
+        // Count * 4 / 4 equals count, so the returned pointer is one past the last element filled.
+        return _Ptr + (_Count * 4 / 4);
+    }
+
+    [SpecialName]
+    public static unsafe std.aa* ConstructPointerAllocator(std.aa* h, std.aa* _Right)
+    {
+        return h;
+    }
+
+    public static unsafe void DeallocatePointers(std.aa* h, void** _Ptr, uint _Count)
+    {
+        delete(_Ptr);
+    }
+
+    [SpecialName]
+    public static unsafe std.m.iterator* ConstructIterator(std.m.iterator* h, void** _Ptr)
+    {
+        *(int*)h = (int)_Ptr;
+        return h;
+    }
+
+    /// <summary>
+    /// The offset counts elements, so it is shifted left by 2 to get bytes; an offset of 3 moves
+    /// the iterator 12 bytes.
+    /// </summary>
+    public static unsafe std.m.iterator* Advance(std.m.iterator* h, int _Off)
+    {
+        *(int*)h = (*(int*)h) + (_Off << 2);
+        return h;
+    }
+
+    public static unsafe void** DereferenceConst(std.m.const_iterator* h)
+    {
+        return (void**)(*(int*)h);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    public static unsafe bool Inside(std.c* h, sbyte* _Ptr)
+    {
+        std.c* _Mybuf;
+        int h1;
+        uint h2 = (uint)*(int*)(((byte*)h) + 24);
+        if (16 <= h2)
+        {
+            _Mybuf = (std.c*)(((byte*)h) + 4);
+            h1 = *(int*)_Mybuf;
+        }
+        else
+        {
+            _Mybuf = (std.c*)(((byte*)h) + 4);
+            h1 = (int)_Mybuf;
+        }
+        if ((nuint)_Ptr >= (uint)h1)
+        {
+            int ptr;
+            if (16 <= h2)
+            {
+                ptr = *(int*)_Mybuf;
+            }
+            else
+            {
+                ptr = (int)_Mybuf;
+            }
+            return (uint)(*(int*)(((byte*)h) + 20) + ptr) > (nuint)_Ptr;
+        }
+        return false;
+    }
+
+    public static unsafe uint VectorMaxSize(std.m* h)
+    {
+        return 1073741823;
+    }
+
+    /// <summary>
+    /// The count is shifted left by 2 to get bytes; a count above 1073741823 would exceed the range
+    /// of a uint.
+    /// </summary>
+    public static unsafe void** AllocatePointers(std.aa* h, uint _Count)
+    {
+        return (void**)@new(_Count << 2);
+    }
+
+    [SpecialName]
+    public static unsafe std.m.const_iterator* ConstructConstIterator(std.m.const_iterator* h, void** _Ptr)
+    {
+        *(int*)h = (int)_Ptr;
+        return h;
+    }
+
+    /// <summary>
+    /// The target is set to the empty inline state before strlen and the copy, and the source must
+    /// be zero-terminated.
+    /// </summary>
+    [SpecialName]
+    public static unsafe std.c* ConstructString(std.c* h, sbyte* _Ptr)
+    {
+        *(int*)(((byte*)h) + 24) = 15;
+        *(int*)(((byte*)h) + 20) = 0;
+        *(sbyte*)(((byte*)h) + 4) = (sbyte)0;
+        uint _Count = strlen(_Ptr);
+        fe(h, _Ptr, _Count);
+        return h;
+    }
+
+    public static unsafe uint PointerAllocatorMaxSize(std.aa* h)
+    {
+        return 1073741823;
+    }
+
+    public static unsafe void DestroyRange(void** _First, void** _Last, std.aa* _Al)
+    {
+    }
+
+    public static unsafe void UninitializedFill(void** _First, uint _Count, void** _Val, std.aa* _Al)
+    {
+        std._Scalar_ptr_iterator_tag _Secret = default(std._Scalar_ptr_iterator_tag);
+
+        UninitializedFill(_First, _Count, _Val, _Al, _Secret);
+    }
+
+    public static unsafe void** AllocatePointerArray(uint _Count, void** _Tag)
+    {
+        return (void**)@new(_Count << 2);
+    }
+
+    public static unsafe std._Scalar_ptr_iterator_tag PointerCategory(void** _First, void** _Last)
+    {
+        std._Scalar_ptr_iterator_tag _Result = default(std._Scalar_ptr_iterator_tag);
+
+        return _Result;
+    }
+
+    public static unsafe void DestroyRange(void** _First, void** _Last, std.aa* _Al, std._Scalar_ptr_iterator_tag _Category)
+    {
+    }
+
+    /// <summary>
+    /// A count of 0 writes nothing. Each step copies one 4-byte value and moves on 4 bytes, so
+    /// exactly count slots are written.
+    /// </summary>
+    public static unsafe void UninitializedFill(void** _First, uint _Count, void** _Val, std.aa* _Al, std._Scalar_ptr_iterator_tag _Category)
+    {
+        if (0 < _Count)
+        {
+            uint h;
+
+            h = _Count;
+            do
+            {
+                *(int*)_First = *(int*)_Val;
+                _First = (void**)(((byte*)_First) + 4);
+                h--;
+            }
+            while (0 < h);
+        }
+    }
+
+    public static unsafe void Fill(void** _First, uint _Count, void** _Val)
+    {
+        if (0 < _Count)
+        {
+            uint h;
+
+            h = _Count;
+            do
+            {
+                *(int*)_First = *(int*)_Val;
+                _First = (void**)(((byte*)_First) + 4);
+                h--;
+            }
+            while (0 < h);
+        }
+    }
+
+    /// <summary>
+    /// Called from the engine to read document bytes. The position and count are cast to int before
+    /// they are passed to StreamAdapter.Read, and the object id is handed back unchanged as an
+    /// IntPtr.
+    /// </summary>
+    public static unsafe int ReadStream(void* objectId, uint position, byte* buffer, uint numBytes)
+    {
+        System.IntPtr intPtr;
+
+        intPtr = new System.IntPtr((void*)buffer);
+        System.IntPtr intPtr2;
+        intPtr2 = new System.IntPtr((void*)objectId);
+        return Atalasoft.Imaging.Codec.Pdf.StreamAdapter.Read(intPtr2, (int)position, intPtr, (int)numBytes);
+    }
+}

@@ -1,0 +1,79 @@
+using System;
+using System.IO;
+using System.Collections;
+using System.Drawing.Drawing2D;
+
+namespace Atalasoft.Imaging.Codec.Pdf
+{ 
+    internal unsafe partial class StreamAdapter :IDisposable
+    {
+        private Stream _stream;
+        private int _objectID;
+        private bool _disposed;
+
+        private void* _pdf;
+        private static Hashtable _IOCBTable = new Hashtable();
+
+        private static Int32 _IOCBId = 0;
+        
+        /// <summary>
+        /// Registers this adapter's callbacks, then fills the native file-access record. It
+        /// receives the stream length, the block reader and the registration id, which comes back
+        /// as the callback parameter so the reader can find this adapter.
+        /// </summary>
+        public StreamAdapter(Stream stream, FPDF_FILEACCESS* streamInfo) {
+            _stream = stream;
+            _disposed = false;
+            _pdf = null;
+
+            _objectID = AddRealCallbacks();
+
+            // The length is cast to uint, so the stream is described to the library by a 32-bit
+            // size.
+            streamInfo->m_FileLen = (uint)stream.Length;
+            streamInfo->m_GetBlock = GetBlock;
+            streamInfo->m_Param = (void*)_objectID; 
+        }
+
+        /// <summary>
+        /// The body runs once. Afterwards _disposed stops a second call from removing the callback
+        /// or closing the document again.
+        /// </summary>
+        private void Dispose( bool disposing) {
+            if (!_disposed) {
+                RemoveRealCallback(_objectID);
+                // Only a document handed over through SetPdf is closed here, and the pointer is
+                // cleared so it cannot be closed twice.
+                if (_pdf != null) {
+                    FPDF_ClosePDFSrcDocument(_pdf);
+                    _pdf = null;
+                }
+                
+                _disposed = true;
+            }
+        
+        }
+
+        public virtual void Dispose() {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+
+        public void* GetPdf() {
+            return _pdf;
+        }
+
+
+        public void SetPdf(void* pdf) {
+            this._pdf = pdf;
+        }
+
+        public Stream OriginalStream {
+            get {
+                return _stream; 
+            }
+        }
+    }
+
+}
