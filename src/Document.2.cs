@@ -7,7 +7,7 @@ using Atalasoft.Imaging;
 
 namespace Atalasoft.Imaging.Codec.Pdf
 {
-    public class Document : IDisposable
+    public partial class Document : IDisposable
     {
         private PageCollection _pages;
         private bool _disposed = false;

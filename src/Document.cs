@@ -22,39 +22,7 @@ namespace Atalasoft.Imaging.Codec.Pdf
             PageBoundary.ArtBox | PageBoundary.BleedBox | PageBoundary.CropBox |
             PageBoundary.Default | PageBoundary.MediaBox | PageBoundary.TrimBox;
 
-        private Pages _pages;
         private Summary _summary;
-        private bool _disposed;
-
-        /// <summary>
-        /// Initializes a new instance of the Document class from a stream.
-        /// </summary>
-        /// <param name="stream">The stream to load the PDF document from which
-        /// requires a password to be decrypted.</param>
-        /// <param name="password">A valid string. Password cannot be null or an
-        /// empty string. This string can be up to 32 bytes long.</param>
-        /// <exception cref="WrongPasswordException">Thrown if the password is wrong.</exception>
-        [Obsolete("Is obsolete, please use Document(Stream stream, String password)")]
-        public Document(Stream stream, string password)
-        {
-            // The obsolete constructors build a Pages collection. The internal constructor builds
-            // a PageCollection instead.
-            _pages = new Pages(stream, password);
-            _summary = new Summary();
-            _CreateChildren();
-        }
-
-        /// <summary>
-        /// Initializes a new instance of the Document class from a stream.
-        /// </summary>
-        /// <param name="stream">The stream to load the PDF document from.
-        /// </param>
-        public Document(Stream stream)
-        {
-            _pages = new Pages(stream, null);
-            _summary = new Summary();
-            _CreateChildren();
-        }
 
         internal Document(Stream stream, string password, bool isInternal)
         {
@@ -74,23 +42,6 @@ namespace Atalasoft.Imaging.Codec.Pdf
         }
 
         /// <summary>
-        /// Releases all resources used by the IDisposable object 
-        /// </summary>
-        public void Dispose()
-        {
-            // A second call does nothing. Only the page collection is disposed here.
-            if (!_disposed)
-            {
-                if (_pages != null)
-                    _pages.Dispose();
-
-                GC.SuppressFinalize(this);
-                _disposed = true;
-            }
-
-        }
-
-        /// <summary>
         /// Gets the version of the PDF
         /// </summary>
         public string Version
@@ -99,18 +50,6 @@ namespace Atalasoft.Imaging.Codec.Pdf
             {
                 // A fixed string that is not read from the document.
                 return "1.6";
-            }
-        }
-
-        /// <summary>
-        /// Gets the Pages collection from the PDF document.
-        /// </summary>
-        /// <seealso cref="Pages" />
-        public Pages Pages
-        {
-            get
-            {
-                return _pages;
             }
         }
 
@@ -132,6 +71,28 @@ namespace Atalasoft.Imaging.Codec.Pdf
         {
             // Null render settings select the defaults.
             return Draw(graphics, pageBoundary, null);
+        }
+
+        /// <summary>
+        /// Draws every page onto the provided graphics object as Page.Draw does, each one below
+        /// the one before.
+        /// </summary>
+        public Summary Draw(Graphics graphics, PageBoundary pageBoundary, RenderSettings renderSettings)
+        {
+            GraphicsState state = graphics.Save();
+            try
+            {
+                foreach (Page page in _pages)
+                {
+                    page.Draw(graphics, pageBoundary, renderSettings);
+                    graphics.TranslateTransform(0, page.GetBoundsInPixels(pageBoundary, (int)_resolution.X).Height);
+                }
+            }
+            finally
+            {
+                graphics.Restore(state);
+            }
+            return new Summary();
         }
 
         /// <summary>

@@ -8,6 +8,11 @@ namespace Atalasoft.Imaging.Codec.Pdf
     /// </summary>   
    public class FontSubstitutionMap
    {
+      /// <summary>
+      /// Font name -> the font's file path, or the stream that holds it.
+      /// </summary>
+      private Hashtable _fonts = new Hashtable();
+      private string _searchPath;
 
       /// <summary>
       /// Returns an ICollection containing all the FontNames currently in the
@@ -17,7 +22,7 @@ namespace Atalasoft.Imaging.Codec.Pdf
       {
        get
        {
-          return null;
+          return _fonts.Keys;
        }
       }
 
@@ -37,6 +42,7 @@ namespace Atalasoft.Imaging.Codec.Pdf
        {
       set
       {
+         _searchPath = value;
       }
        }
 
@@ -46,6 +52,7 @@ namespace Atalasoft.Imaging.Codec.Pdf
       /// </summary>
        public void Add(string fontName, string file)
        {
+          _fonts[fontName] = Path.Combine(_searchPath ?? Directory.GetCurrentDirectory(), file);
        }
 
       /// <summary>
@@ -54,12 +61,14 @@ namespace Atalasoft.Imaging.Codec.Pdf
       /// </summary>
        public void Add(string fontName, Stream stream)
        {
+          _fonts[fontName] = stream;
        }
       /// <summary>
       /// Clears the current font file -> font name mapping.
       /// </summary>
        public void Clear()
        {
+          _fonts.Clear();
        }
     }
 }

@@ -57,6 +57,7 @@ internal partial class Module
     [SuppressUnmanagedCodeSecurity]
     public static unsafe extern void ThrowOutOfRange(std._String_base* p0);
 
+    [DllImport("pdfium")]
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static unsafe extern void FPDFBitmap_Destroy(void* p0);
@@ -69,28 +70,44 @@ internal partial class Module
     [SuppressUnmanagedCodeSecurity]
     public static unsafe extern void ReportError(int p0, sbyte* p1);
 
+    [DllImport("pdfium")]
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static extern uint FPDF_GetLastError();
 
-    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    [SuppressUnmanagedCodeSecurity]
+    /// <summary>
+    /// Makes an engine bitmap of width p2 and height p3 in format p4 over the caller's pixels at
+    /// p5, p6 bytes a row, and puts it in *p1.
+    /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    public static unsafe extern bool CreateBitmap(Atalasoft.Imaging.Codec.Pdf.FoxitLibrary* p0, void** p1, int p2, int p3, int p4, void* p5, int p6);
+    public static unsafe bool CreateBitmap(Atalasoft.Imaging.Codec.Pdf.FoxitLibrary* p0, void** p1, int p2, int p3, int p4, void* p5, int p6)
+    {
+        *p1 = FPDFBitmap_CreateEx(p2, p3, p4, p5, p6);
+        return *p1 != null;
+    }
 
-    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    [SuppressUnmanagedCodeSecurity]
+    /// <summary>
+    /// Draws page p1 into the bitmap in *p2, the page's top left corner at (p3, p4) and its size
+    /// p5 x p6 pixels, with the engine's render flags p7.
+    /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    public static unsafe extern bool RenderToBitmap(Atalasoft.Imaging.Codec.Pdf.FoxitLibrary* p0, void* p1, void** p2, int p3, int p4, int p5, int p6, int p7);
+    public static unsafe bool RenderToBitmap(Atalasoft.Imaging.Codec.Pdf.FoxitLibrary* p0, void* p1, void** p2, int p3, int p4, int p5, int p6, int p7)
+    {
+        FPDF_RenderPageBitmap(*p2, p1, p3, p4, p5, p6, 0, p7);
+        return *p2 != null;
+    }
 
+    [DllImport("fpdf_stubs")]
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static unsafe extern void FPDF_GetPageBox(void* p0, sbyte* p1, float* p2, float* p3, float* p4, float* p5);
 
+    [DllImport("fpdf_stubs")]
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static unsafe extern int FPDF_IsSingleImagePage(void* p0);
 
+    [DllImport("pdfium", EntryPoint = "FPDFPage_GetRotation")]
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static unsafe extern int FPDF_GetPageRotate(void* p0);
@@ -111,10 +128,12 @@ internal partial class Module
     [SuppressUnmanagedCodeSecurity]
     public static unsafe extern int FPDF_GetPageColorType(void* p0);
 
+    [DllImport("pdfium")]
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static unsafe extern void FPDF_ClosePage(void* p0);
 
+    [DllImport("pdfium")]
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static unsafe extern void* FPDF_LoadPage(void* p0, int p1);
@@ -127,6 +146,7 @@ internal partial class Module
     [SuppressUnmanagedCodeSecurity]
     public static unsafe extern void* AllocateBuffer(uint p0);
 
+    [DllImport("pdfium")]
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static unsafe extern uint FPDF_GetMetaText(void* p0, sbyte* p1, void* p2, uint p3);
@@ -155,6 +175,7 @@ internal partial class Module
     [SuppressUnmanagedCodeSecurity]
     public static unsafe extern void FPDF_UnlockDLL(sbyte* p0, sbyte* p1);
 
+    [DllImport("pdfium")]
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static unsafe extern void FPDF_InitLibrary(void* p0);
@@ -167,18 +188,22 @@ internal partial class Module
     [SuppressUnmanagedCodeSecurity]
     public static unsafe extern void FPDF_CloseDocument(void* p0);
 
+    [DllImport("pdfium")]
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static unsafe extern int FPDF_GetPageCount(void* p0);
 
+    [DllImport("pdfium")]
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static unsafe extern double FPDF_GetPageWidth(void* p0);
 
+    [DllImport("pdfium")]
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static unsafe extern double FPDF_GetPageHeight(void* p0);
 
+    [DllImport("pdfium")]
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static unsafe extern void* FPDF_LoadCustomDocument(FPDF_FILEACCESS* p0, sbyte* p1);
@@ -202,6 +227,71 @@ internal partial class Module
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static unsafe extern HDC__* CreateDCA(sbyte* p0, sbyte* p1, sbyte* p2, _devicemodeA* p3);
+
+    [DllImport("pdfium")]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern void* FPDFBitmap_CreateEx(int p0, int p1, int p2, void* p3, int p4);
+
+    [DllImport("pdfium")]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern int FPDFBitmap_FillRect(void* p0, int p1, int p2, int p3, int p4, uint p5);
+
+    [DllImport("pdfium")]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern void FPDF_RenderPageBitmap(void* p0, void* p1, int p2, int p3, int p4, int p5, int p6, int p7);
+
+    [DllImport("pdfium")]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern int FPDFBitmap_GetFormat(void* p0);
+
+    [DllImport("pdfium")]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern int FPDFBitmap_GetWidth(void* p0);
+
+    [DllImport("pdfium")]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern int FPDFBitmap_GetHeight(void* p0);
+
+    [DllImport("pdfium")]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern int FPDFBitmap_GetStride(void* p0);
+
+    [DllImport("pdfium")]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern void* FPDFBitmap_GetBuffer(void* p0);
+
+    [DllImport("pdfium")]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern int FPDFPage_CountObjects(void* p0);
+
+    [DllImport("pdfium")]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern void* FPDFPage_GetObject(void* p0, int p1);
+
+    [DllImport("pdfium")]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern int FPDFPageObj_GetType(void* p0);
+
+    [DllImport("pdfium")]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern void* FPDFImageObj_GetBitmap(void* p0);
+
+    [DllImport("pdfium")]
+    [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static unsafe extern int FPDFPageObj_GetMatrix(void* p0, float* p1);
 
     public static unsafe sbyte* What(std.exception* h)
     {
@@ -1008,5 +1098,109 @@ internal partial class Module
         System.IntPtr intPtr2;
         intPtr2 = new System.IntPtr((void*)objectId);
         return Atalasoft.Imaging.Codec.Pdf.StreamAdapter.Read(intPtr2, (int)position, intPtr, (int)numBytes);
+    }
+
+    private static unsafe Atalasoft.Imaging.Codec.Pdf.FoxitStreamLibrary* s_streamLibrary =
+        ConstructFoxitStreamLibrary((Atalasoft.Imaging.Codec.Pdf.FoxitStreamLibrary*)Marshal.AllocHGlobal(sizeof(Atalasoft.Imaging.Codec.Pdf.FoxitStreamLibrary)));
+
+    /// <summary>
+    /// The one stream-library wrapper that the document and page calls go through.
+    /// </summary>
+    public static unsafe Atalasoft.Imaging.Codec.Pdf.FoxitStreamLibrary* ha()
+    {
+        return s_streamLibrary;
+    }
+
+    /// <summary>
+    /// Renders the loaded page into a new 24-bit image at the resolution: white where the page is
+    /// empty, its annotations drawn. The caller holds the shared lock.
+    /// </summary>
+    public static unsafe Atalasoft.Imaging.IxvedexImage gl(Atalasoft.Imaging.Codec.Pdf.FoxitLibrary* h, void* pdfPage, System.Drawing.Drawing2D.SmoothingMode smoothingMode, int resolution)
+    {
+        int width, height;
+        GetPageSizeInPixels(h, pdfPage, resolution, &width, &height);
+        Atalasoft.Imaging.AtalaImage image = new Atalasoft.Imaging.AtalaImage(width, height, GetPixelFormat(h, 24));
+        void* bitmap = null;
+        if (!CreateBitmap(h, &bitmap, width, height, 2, (void*)image.ImageData, image.RowStride))
+        {
+            image.Dispose();
+            throw new Atalasoft.Imaging.ImageException("The engine could not make a " + width + " x " + height + " bitmap.");
+        }
+        FPDFBitmap_FillRect(bitmap, 0, 0, width, height, 0xFFFFFFFF);
+        RenderToBitmap(h, pdfPage, &bitmap, 0, 0, width, height, 0x01);
+        FPDFBitmap_Destroy(bitmap);
+        return image;
+    }
+
+    /// <summary>
+    /// Takes a reference on the locale implementation at _Ptr, whose count is at offset 4.
+    /// </summary>
+    public static unsafe void fa(int _Ptr)
+    {
+        if (_Ptr != 0)
+        {
+            System.Threading.Interlocked.Increment(ref *(int*)(_Ptr + 4));
+        }
+    }
+
+    /// <summary>
+    /// Assigns _Count characters of _Right from offset _Roff on, or as many as it has.
+    /// </summary>
+    public static unsafe std.c* fe(std.c* h, std.c* _Right, uint _Roff, uint _Count)
+    {
+        uint size = Size(_Right);
+        if (size < _Roff)
+        {
+            ThrowOutOfRange((std._String_base*)h);
+        }
+        return fe(h, MyPtr(_Right) + _Roff, System.Math.Min(_Count, size - _Roff));
+    }
+
+    /// <summary>
+    /// Assigns _Count characters from _Ptr. More than the capacity take a new heap block of that
+    /// size, filled before the old one is freed, so _Ptr may lie inside the string itself.
+    /// </summary>
+    public static unsafe std.c* fe(std.c* h, sbyte* _Ptr, uint _Count)
+    {
+        if ((uint)*(int*)(((byte*)h) + 24) < _Count)
+        {
+            sbyte* block = AllocateChars((std.j*)h, _Count + 1);
+            MoveChars(block, _Ptr, _Count);
+            Tidy(h);
+            *(int*)(((byte*)h) + 4) = (int)block;
+            *(int*)(((byte*)h) + 24) = (int)_Count;
+        }
+        else
+        {
+            MoveChars(MyPtr(h), _Ptr, _Count);
+        }
+        *(int*)(((byte*)h) + 20) = (int)_Count;
+        *(MyPtr(h) + _Count) = 0;
+        return h;
+    }
+
+    /// <summary>
+    /// Appends _Count copies of _Ch.
+    /// </summary>
+    public static unsafe std.c* hk(std.c* h, uint _Count, sbyte _Ch)
+    {
+        uint size = Size(h);
+        sbyte* block = AllocateChars((std.j*)h, size + _Count);
+        MoveChars(block, MyPtr(h), size);
+        for (uint i = 0; i < _Count; i++)
+        {
+            block[size + i] = _Ch;
+        }
+        fe(h, block, size + _Count);
+        DeallocateChars((std.j*)h, block, size + _Count);
+        return h;
+    }
+
+    /// <summary>
+    /// A vector asked for more elements than it can hold.
+    /// </summary>
+    public static unsafe void ir(std.m* h)
+    {
+        throw new System.InvalidOperationException("vector<T> too long");
     }
 }

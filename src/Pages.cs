@@ -105,6 +105,59 @@ namespace Atalasoft.Imaging.Codec.Pdf
             GC.SuppressFinalize(this);
         }
 
+        private static unsafe void* CoTaskMemAlloc(UInt32 size)
+        {
+            return (void*)Marshal.AllocCoTaskMem((int)size);
+        }
+
+        /// <summary>
+        /// One unloaded Page for each page of the document.
+        /// </summary>
+        private unsafe void MakePages(Document parentDocument)
+        {
+            _pageCount = Module.GetPageCount(FoxitLibrary.Get(), _streamAdapter.GetPdf());
+            for (int i = 0; i < _pageCount; i++)
+                this.InnerList.Add(new Page(parentDocument));
+        }
+
+        /// <summary>
+        /// Loads the page at index from the engine unless it is loaded already.
+        /// </summary>
+        internal unsafe void LoadPage(int index)
+        {
+            Page page = (Page)this.InnerList[index];
+            if (!page.IsLoaded)
+            {
+                void* pdfPage = Module.LoadPage(FoxitLibrary.Get(), _streamAdapter.GetPdf(), index);
+                if (pdfPage == null)
+                    throw new ImageException("Page " + index + " of the PDF document could not be loaded.");
+                page.LoadPage(pdfPage);
+            }
+        }
+
+        internal unsafe void* GetPdf()
+        {
+            return _streamAdapter.GetPdf();
+        }
+
+        /// <summary>
+        /// Closes the loaded pages and the document, and frees the file-access record.
+        /// </summary>
+        protected virtual unsafe void Dispose(bool disposing)
+        {
+            if (!_disposed)
+            {
+                foreach (Page page in this.InnerList)
+                    page.ClosePage();
+                if (_streamAdapter != null)
+                    _streamAdapter.Dispose();
+                if (_streamInfo != null)
+                    Marshal.FreeCoTaskMem((IntPtr)_streamInfo);
+                _streamInfo = null;
+                _disposed = true;
+            }
+        }
+
         public Page this[int index]
         {
             get {
@@ -133,10 +186,10 @@ namespace Atalasoft.Imaging.Codec.Pdf
         /// <param name="index">The index in the destination array to start copying Pages</param>
         public virtual void CopyTo(Page[] dest, int index)
         {
-            int offset = index;
-            if (index < this.Count) {
+            int offset = 0;
+            if (offset < this.Count) {
                 do {
-                    dest[offset] = (Page)(this.InnerList[offset + index]);
+                    dest[offset + index] = (Page)(this.InnerList[offset]);
                 }
                 while (++offset < this.Count);
             }

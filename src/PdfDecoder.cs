@@ -114,7 +114,7 @@ namespace Atalasoft.Imaging.Codec.Pdf
             Document doc = null;
             try
             {
-                doc = new Document(stream, _password);
+                doc = new Document(stream, _password, true);
 
                 return new PdfImageInfo(_resolution, doc, frameIndex);
             }
@@ -122,6 +122,32 @@ namespace Atalasoft.Imaging.Codec.Pdf
             {
                 if(doc != null) doc.Dispose();
             }
+        }
+
+        /// <summary>
+        /// Renders the page at frameIndex into an image at the decoder's Resolution. Returns null
+        /// when the engine can't load that page.
+        /// </summary>
+        public override unsafe AtalaImage Read(Stream stream, int frameIndex, Atalasoft.Imaging.ProgressEventHandler progress)
+        {
+            if (progress != null)
+                progress(this, new ProgressChangedEventArgs(0, null));
+            AtalaImage image;
+            using (Document doc = new Document(stream, _password, true))
+                image = (AtalaImage)Module.RenderPage(FoxitLibrary.Get(), doc.Pages.GetPdf(), frameIndex, _smoothingMode, _resolution);
+            if (image != null)
+                image.Resolution = new Dpi(_resolution, _resolution, ResolutionUnit.Inch);
+            if (progress != null)
+                progress(this, new ProgressChangedEventArgs(100, null));
+            return image;
+        }
+
+        /// <summary>
+        /// A new decoder renders at 96 dots per inch, a screen's resolution.
+        /// </summary>
+        private static int GetDefaultResolution()
+        {
+            return 96;
         }
 
         /// <summary>

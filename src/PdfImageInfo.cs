@@ -16,6 +16,38 @@ namespace Atalasoft.Imaging.Codec.Pdf {
         private string _title = null;
 
         /// <summary>
+        /// Takes what it holds from the open document: the size of page frameIndex in pixels at
+        /// the resolution, the number of pages and the document's metadata.
+        /// </summary>
+        internal unsafe PdfImageInfo(int resolution, Document doc, int frameIndex) {
+            Page page = doc.Pages[frameIndex];
+            Size = new System.Drawing.Size(Module.ToPixels(page.Width, resolution), Module.ToPixels(page.Height, resolution));
+            Resolution = new Dpi(resolution, resolution, ResolutionUnit.Inch);
+            FrameCount = doc.Pages.Count;
+            PixelFormat = Module.GetPixelFormat(FoxitLibrary.Get(), 24);
+            void* pdf = doc.Pages.GetPdf();
+            _author = GetMetaText(pdf, "Author");
+            _creator = GetMetaText(pdf, "Creator");
+            _keywords = GetMetaText(pdf, "Keywords");
+            _producer = GetMetaText(pdf, "Producer");
+            _subject = GetMetaText(pdf, "Subject");
+            _title = GetMetaText(pdf, "Title");
+        }
+
+        /// <summary>
+        /// The engine gives the text as UTF-16LE with its terminator; an empty one is null.
+        /// </summary>
+        private static unsafe string GetMetaText(void* pdf, string tag) {
+            fixed (byte* name = System.Text.Encoding.ASCII.GetBytes(tag + "\0")) {
+                byte[] text = new byte[Module.FPDF_GetMetaText(pdf, (sbyte*)name, null, 0)];
+                fixed (byte* buffer = text)
+                    Module.FPDF_GetMetaText(pdf, (sbyte*)name, buffer, (uint)text.Length);
+                string value = System.Text.Encoding.Unicode.GetString(text).TrimEnd('\0');
+                return value.Length == 0 ? null : value;
+            }
+        }
+
+        /// <summary>
         /// The Author of the PDF.
         /// </summary>
         public string Author {

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Collections;
 using System.Drawing.Drawing2D;
+using System.Runtime.InteropServices;
 
 namespace Atalasoft.Imaging.Codec.Pdf
 { 
@@ -21,6 +22,50 @@ namespace Atalasoft.Imaging.Codec.Pdf
         /// receives the stream length, the block reader and the registration id, which comes back
         /// as the callback parameter so the reader can find this adapter.
         /// </summary>
+        private delegate int GetBlockCallback(void* param, nuint position, byte* buffer, nuint size);
+
+        /// <summary>
+        /// The engine's block reader. The delegate is kept in a static field so that the native
+        /// pointer made from it stays valid.
+        /// </summary>
+        private static readonly GetBlockCallback s_getBlock =
+            (param, position, buffer, size) => Module.ReadStream(param, (uint)position, buffer, (uint)size);
+        private static readonly IntPtr GetBlock = Marshal.GetFunctionPointerForDelegate(s_getBlock);
+
+        [DllImport("pdfium", EntryPoint = "FPDF_CloseDocument")]
+        private static extern void FPDF_ClosePDFSrcDocument(void* pdf);
+
+        /// <summary>
+        /// Copies numBytes bytes from the given position of the registered adapter's stream into
+        /// the buffer. Returns 1 when all of them were read, else 0.
+        /// </summary>
+        internal static int Read(IntPtr objectId, int position, IntPtr buffer, int numBytes)
+        {
+            StreamAdapter adapter = (StreamAdapter)_IOCBTable[objectId.ToInt32()];
+            if (adapter == null)
+                return 0;
+            byte[] data = new byte[numBytes];
+            int total = 0, count;
+            adapter._stream.Position = position;
+            while (total < numBytes && (count = adapter._stream.Read(data, total, numBytes - total)) > 0)
+                total += count;
+            Marshal.Copy(data, 0, buffer, total);
+            return total == numBytes ? 1 : 0;
+        }
+
+        private int AddRealCallbacks() {
+            lock (_IOCBTable) {
+                _IOCBTable[++_IOCBId] = this;
+                return _IOCBId;
+            }
+        }
+
+        private static void RemoveRealCallback(int objectID) {
+            lock (_IOCBTable) {
+                _IOCBTable.Remove(objectID);
+            }
+        }
+
         public StreamAdapter(Stream stream, FPDF_FILEACCESS* streamInfo) {
             _stream = stream;
             _disposed = false;
