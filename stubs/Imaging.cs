@@ -114,7 +114,8 @@ namespace Atalasoft.Imaging
             for (int y = 0; y < Height; y++)
                 Buffer.MemoryCopy((byte*)ImageData + y * RowStride, (byte*)data.Scan0 + y * data.Stride, data.Stride, Math.Min(RowStride, data.Stride));
             bitmap.UnlockBits(data);
-            bitmap.SetResolution((float)Resolution.X, (float)Resolution.Y);
+            if (Resolution.X > 0)
+                bitmap.SetResolution((float)Resolution.X, (float)Resolution.Y);
             return bitmap;
         }
     }

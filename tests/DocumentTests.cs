@@ -1,0 +1,63 @@
+using System.IO;
+using System.Text;
+using Xunit;
+
+namespace Atalasoft.Imaging.Codec.Pdf.Tests
+{
+    public class DocumentTests
+    {
+        // Made by qpdf from a one-page PDF: user password "user", owner password "owner", 128-bit RC4.
+        internal static Stream Encrypted()
+        {
+            return File.OpenRead(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "data", "encrypted.pdf"));
+        }
+
+        [Fact]
+        public void WalksThePagesWithTheirSizesRotationAndKind()
+        {
+            using (Document doc = new Document(PdfFiles.TwoPages(), null, true))
+            {
+                Assert.Equal(2, doc.Pages.Count);
+                Page first = doc.Pages[0], second = doc.Pages[1];
+                Assert.Equal(new[] { 200.0, 100.0 }, new[] { first.Width, first.Height });
+                Assert.Equal(new[] { 50.0, 100.0 }, new[] { second.Width, second.Height });
+                Assert.Equal(0, first.Rotate);
+                Assert.Equal(1, second.Rotate);
+                Assert.False(first.SingleImageOnly);
+                Assert.True(second.SingleImageOnly);
+                Assert.True(doc.Pages.Contains(second));
+                Assert.Equal(1, doc.Pages.IndexOf(second));
+            }
+        }
+
+        [Fact]
+        public void CopyToPutsEveryPageFromTheIndexOn()
+        {
+            using (Document doc = new Document(PdfFiles.TwoPages(), null, true))
+            {
+                Page[] pages = new Page[3];
+                doc.Pages.CopyTo(pages, 1);
+                Assert.Equal(new[] { null, doc.Pages[0], doc.Pages[1] }, pages);
+            }
+        }
+
+        [Fact]
+        public void AnEncryptedDocumentOpensOnlyWithItsPassword()
+        {
+            using (Stream stream = Encrypted())
+            using (Document doc = new Document(stream, "user", true))
+                Assert.Equal(612.0, doc.Pages[0].Width);
+            using (Stream stream = Encrypted())
+                Assert.Throws<WrongPasswordException>(() => new Document(stream, "wrong", true));
+            using (Stream stream = Encrypted())
+                Assert.Throws<WrongPasswordException>(() => new Document(stream, null, true));
+        }
+
+        [Fact]
+        public void BytesThatAreNoPdfThrowImageException()
+        {
+            Stream text = new MemoryStream(Encoding.ASCII.GetBytes("This is a plain text file, not a PDF document.\n"));
+            Assert.Throws<ImageException>(() => new Document(text, null, true));
+        }
+    }
+}
