@@ -17,11 +17,6 @@ namespace Atalasoft.Imaging.Codec.Pdf
 
         private static Int32 _IOCBId = 0;
         
-        /// <summary>
-        /// Registers this adapter's callbacks, then fills the native file-access record. It
-        /// receives the stream length, the block reader and the registration id, which comes back
-        /// as the callback parameter so the reader can find this adapter.
-        /// </summary>
         private delegate int GetBlockCallback(void* param, nuint position, byte* buffer, nuint size);
 
         /// <summary>
@@ -66,6 +61,11 @@ namespace Atalasoft.Imaging.Codec.Pdf
             }
         }
 
+        /// <summary>
+        /// Registers this adapter's callbacks, then fills the native file-access record. It
+        /// receives the stream length, the block reader and the registration id, which comes back
+        /// as the callback parameter so the reader can find this adapter.
+        /// </summary>
         public StreamAdapter(Stream stream, FPDF_FILEACCESS* streamInfo) {
             _stream = stream;
             _disposed = false;

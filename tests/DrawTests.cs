@@ -9,14 +9,14 @@ namespace Atalasoft.Imaging.Codec.Pdf.Tests
 {
     public class DrawTests
     {
-        // 200 x 200 points cropped to 50..150 both ways: a red square on 50..100, and a square
+        // 200 x 250 points cropped to 50..150 both ways: a red square on 50..100, and a square
         // annotation whose appearance is green on 110..140.
-        private static Document Cropped()
+        private static Document Cropped(string rotate = "")
         {
             Document doc = new Document(PdfFiles.Build(
                 "<< /Type /Catalog /Pages 2 0 R >>",
                 "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
-                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 200 200] /CropBox [50 50 150 150] /Contents 4 0 R /Annots [5 0 R] >>",
+                $"<< /Type /Page /Parent 2 0 R /MediaBox [0 0 200 250] /CropBox [50 50 150 150] {rotate} /Contents 4 0 R /Annots [5 0 R] >>",
                 PdfFiles.Stream("", "1 0 0 rg 50 50 50 50 re f"),
                 "<< /Type /Annot /Subtype /Square /Rect [110 110 140 140] /F 4 /AP << /N 6 0 R >> >>",
                 PdfFiles.Stream("/Type /XObject /Subtype /Form /BBox [110 110 140 140]", "0 1 0 rg 110 110 30 30 re f"),
@@ -45,10 +45,18 @@ namespace Atalasoft.Imaging.Codec.Pdf.Tests
                 AssertColor(Color.Red, crop.GetPixel(25, 75));
                 AssertColor(Color.Black, crop.GetPixel(150, 150));
                 Bitmap media = Draw(g => doc.Pages[0].Draw(g, PageBoundary.MediaBox));
-                AssertColor(Color.Red, media.GetPixel(75, 125));
+                AssertColor(Color.Red, media.GetPixel(75, 175));
                 AssertColor(Color.White, media.GetPixel(25, 75));
                 // The page has no trim box, so the default is the crop box.
                 Assert.Equal(crop.GetPixel(25, 75), Draw(g => doc.Pages[0].Draw(g)).GetPixel(25, 75));
+            }
+            // Turned a quarter clockwise, the square comes to the top left of the crop box.
+            using (Document doc = Cropped("/Rotate 90"))
+            {
+                AssertColor(Color.Red, Draw(g => doc.Pages[0].Draw(g, PageBoundary.CropBox)).GetPixel(25, 25));
+                Bitmap media = Draw(g => doc.Pages[0].Draw(g, PageBoundary.MediaBox));
+                AssertColor(Color.Red, media.GetPixel(75, 75));
+                AssertColor(Color.White, media.GetPixel(25, 25));
             }
         }
 
