@@ -31,6 +31,16 @@ namespace Atalasoft.Imaging.Codec.Pdf.Tests
         }
 
         [Fact]
+        public void DisposeClosesTheLoadedPages()
+        {
+            Document doc = new Document(PdfFiles.TwoPages(), null, true);
+            Page first = doc.Pages[0];
+            Assert.True(first.IsLoaded);
+            doc.Dispose();
+            Assert.False(first.IsLoaded);
+        }
+
+        [Fact]
         public void CopyToPutsEveryPageFromTheIndexOn()
         {
             using (Document doc = new Document(PdfFiles.TwoPages(), null, true))
