@@ -88,12 +88,15 @@ internal partial class Module
 
     /// <summary>
     /// Draws page p1 into the bitmap in *p2, the page's top left corner at (p3, p4) and its size
-    /// p5 x p6 pixels, with the engine's render flags p7.
+    /// p5 x p6 pixels, with the engine's render flags p7. What lies outside the page's crop box is
+    /// drawn too, as far as the bitmap reaches.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
     public static unsafe bool RenderToBitmap(Atalasoft.Imaging.Codec.Pdf.FoxitLibrary* p0, void* p1, void** p2, int p3, int p4, int p5, int p6, int p7)
     {
-        FPDF_RenderPageBitmap(*p2, p1, p3, p4, p5, p6, 0, p7);
+        float* matrix = stackalloc float[] { (float)(p5 / FPDF_GetPageWidth(p1)), 0, 0, (float)(p6 / FPDF_GetPageHeight(p1)), p3, p4 };
+        float* clipping = stackalloc float[] { 0, 0, FPDFBitmap_GetWidth(*p2), FPDFBitmap_GetHeight(*p2) };
+        FPDF_RenderPageBitmapWithMatrix(*p2, p1, matrix, clipping, p7);
         return *p2 != null;
     }
 
@@ -241,7 +244,7 @@ internal partial class Module
     [DllImport("pdfium")]
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static unsafe extern void FPDF_RenderPageBitmap(void* p0, void* p1, int p2, int p3, int p4, int p5, int p6, int p7);
+    public static unsafe extern void FPDF_RenderPageBitmapWithMatrix(void* p0, void* p1, float* p2, float* p3, int p4);
 
     [DllImport("pdfium")]
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]

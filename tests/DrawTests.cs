@@ -9,15 +9,16 @@ namespace Atalasoft.Imaging.Codec.Pdf.Tests
 {
     public class DrawTests
     {
-        // 200 x 250 points cropped to 50..150 both ways: a red square on 50..100, and a square
-        // annotation whose appearance is green on 110..140.
+        // 200 x 250 points cropped to 50..150 both ways: a red square on 50..100, a blue one outside
+        // the crop box on 0..40 across and 160..200 up, and a square annotation whose appearance is
+        // green on 110..140.
         private static Document Cropped(string rotate = "")
         {
             Document doc = new Document(PdfFiles.Build(
                 "<< /Type /Catalog /Pages 2 0 R >>",
                 "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
                 $"<< /Type /Page /Parent 2 0 R /MediaBox [0 0 200 250] /CropBox [50 50 150 150] {rotate} /Contents 4 0 R /Annots [5 0 R] >>",
-                PdfFiles.Stream("", "1 0 0 rg 50 50 50 50 re f"),
+                PdfFiles.Stream("", "1 0 0 rg 50 50 50 50 re f 0 0 1 rg 0 160 40 40 re f"),
                 "<< /Type /Annot /Subtype /Square /Rect [110 110 140 140] /F 4 /AP << /N 6 0 R >> >>",
                 PdfFiles.Stream("/Type /XObject /Subtype /Form /BBox [110 110 140 140]", "0 1 0 rg 110 110 30 30 re f"),
                 "<< >>"), null, true);
@@ -46,7 +47,8 @@ namespace Atalasoft.Imaging.Codec.Pdf.Tests
                 AssertColor(Color.Black, crop.GetPixel(150, 150));
                 Bitmap media = Draw(g => doc.Pages[0].Draw(g, PageBoundary.MediaBox));
                 AssertColor(Color.Red, media.GetPixel(75, 175));
-                AssertColor(Color.White, media.GetPixel(25, 75));
+                AssertColor(Color.Blue, media.GetPixel(25, 75));
+                AssertColor(Color.White, media.GetPixel(75, 75));
                 // The page has no trim box, so the default is the crop box.
                 Assert.Equal(crop.GetPixel(25, 75), Draw(g => doc.Pages[0].Draw(g)).GetPixel(25, 75));
             }
@@ -56,6 +58,7 @@ namespace Atalasoft.Imaging.Codec.Pdf.Tests
                 AssertColor(Color.Red, Draw(g => doc.Pages[0].Draw(g, PageBoundary.CropBox)).GetPixel(25, 25));
                 Bitmap media = Draw(g => doc.Pages[0].Draw(g, PageBoundary.MediaBox));
                 AssertColor(Color.Red, media.GetPixel(75, 75));
+                AssertColor(Color.Blue, media.GetPixel(180, 20));
                 AssertColor(Color.White, media.GetPixel(25, 25));
             }
         }
