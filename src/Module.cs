@@ -94,7 +94,7 @@ internal partial class Module
     [return: MarshalAs(UnmanagedType.U1)]
     public static unsafe bool RenderToBitmap(Atalasoft.Imaging.Codec.Pdf.FoxitLibrary* p0, void* p1, void** p2, int p3, int p4, int p5, int p6, int p7)
     {
-        float* matrix = stackalloc float[] { (float)(p5 / FPDF_GetPageWidth(p1)), 0, 0, (float)(p6 / FPDF_GetPageHeight(p1)), p3, p4 };
+        float* matrix = stackalloc float[] { (float)(p5 / GetPageWidth(p0, p1)), 0, 0, (float)(p6 / GetPageHeight(p0, p1)), p3, p4 };
         float* clipping = stackalloc float[] { 0, 0, FPDFBitmap_GetWidth(*p2), FPDFBitmap_GetHeight(*p2) };
         FPDF_RenderPageBitmapWithMatrix(*p2, p1, matrix, clipping, p7);
         return *p2 != null;
