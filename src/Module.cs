@@ -718,17 +718,41 @@ internal partial class Module
 
     public static unsafe int StreamGetPageCount(Atalasoft.Imaging.Codec.Pdf.FoxitStreamLibrary* h, void* pdf)
     {
-        return FPDF_GetPageCount(pdf);
+        System.Threading.Monitor.Enter(Atalasoft.Imaging.Codec.Pdf.FoxitMonitor.Get());
+        try
+        {
+            return FPDF_GetPageCount(pdf);
+        }
+        finally
+        {
+            System.Threading.Monitor.Exit(Atalasoft.Imaging.Codec.Pdf.FoxitMonitor.Get());
+        }
     }
 
     public static unsafe double StreamGetPageWidth(Atalasoft.Imaging.Codec.Pdf.FoxitStreamLibrary* h, void* pdfPage)
     {
-        return FPDF_GetPageWidth(pdfPage);
+        System.Threading.Monitor.Enter(Atalasoft.Imaging.Codec.Pdf.FoxitMonitor.Get());
+        try
+        {
+            return FPDF_GetPageWidth(pdfPage);
+        }
+        finally
+        {
+            System.Threading.Monitor.Exit(Atalasoft.Imaging.Codec.Pdf.FoxitMonitor.Get());
+        }
     }
 
     public static unsafe double StreamGetPageHeight(Atalasoft.Imaging.Codec.Pdf.FoxitStreamLibrary* h, void* pdfPage)
     {
-        return FPDF_GetPageHeight(pdfPage);
+        System.Threading.Monitor.Enter(Atalasoft.Imaging.Codec.Pdf.FoxitMonitor.Get());
+        try
+        {
+            return FPDF_GetPageHeight(pdfPage);
+        }
+        finally
+        {
+            System.Threading.Monitor.Exit(Atalasoft.Imaging.Codec.Pdf.FoxitMonitor.Get());
+        }
     }
 
     /// <summary>

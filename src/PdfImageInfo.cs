@@ -39,9 +39,12 @@ namespace Atalasoft.Imaging.Codec.Pdf {
         /// </summary>
         private static unsafe string GetMetaText(void* pdf, string tag) {
             fixed (byte* name = System.Text.Encoding.ASCII.GetBytes(tag + "\0")) {
-                byte[] text = new byte[Module.FPDF_GetMetaText(pdf, (sbyte*)name, null, 0)];
-                fixed (byte* buffer = text)
-                    Module.FPDF_GetMetaText(pdf, (sbyte*)name, buffer, (uint)text.Length);
+                byte[] text;
+                lock (FoxitMonitor.Get()) {
+                    text = new byte[Module.FPDF_GetMetaText(pdf, (sbyte*)name, null, 0)];
+                    fixed (byte* buffer = text)
+                        Module.FPDF_GetMetaText(pdf, (sbyte*)name, buffer, (uint)text.Length);
+                }
                 string value = System.Text.Encoding.Unicode.GetString(text).TrimEnd('\0');
                 return value.Length == 0 ? null : value;
             }

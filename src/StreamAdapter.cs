@@ -90,7 +90,8 @@ namespace Atalasoft.Imaging.Codec.Pdf
                 // Only a document handed over through SetPdf is closed here, and the pointer is
                 // cleared so it cannot be closed twice.
                 if (_pdf != null) {
-                    FPDF_ClosePDFSrcDocument(_pdf);
+                    lock (FoxitMonitor.Get())
+                        FPDF_ClosePDFSrcDocument(_pdf);
                     _pdf = null;
                 }
                 

@@ -1,5 +1,8 @@
+using System;
 using System.IO;
 using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace Atalasoft.Imaging.Codec.Pdf.Tests
@@ -38,6 +41,32 @@ namespace Atalasoft.Imaging.Codec.Pdf.Tests
             Assert.True(first.IsLoaded);
             doc.Dispose();
             Assert.False(first.IsLoaded);
+        }
+
+        [Fact]
+        public unsafe void PageSizeAndCloseWaitWhileAnotherThreadHoldsTheEngine()
+        {
+            Document doc = new Document(PdfFiles.TwoPages(), null, true);
+            IntPtr page = (IntPtr)Module.LoadPage(FoxitLibrary.Get(), doc.Pages.GetPdf(), 0);
+            ManualResetEventSlim started = new ManualResetEventSlim();
+            Task<double> width;
+            lock (FoxitMonitor.Get())
+            {
+                width = Task.Run(() => { started.Set(); return Module.GetPageWidth(FoxitLibrary.Get(), (void*)page); });
+                started.Wait();
+                Assert.False(width.Wait(500));
+            }
+            Assert.Equal(200.0, width.Result);
+            Module.ClosePage(FoxitLibrary.Get(), (void*)page);
+            started.Reset();
+            Task close;
+            lock (FoxitMonitor.Get())
+            {
+                close = Task.Run(() => { started.Set(); doc.Dispose(); });
+                started.Wait();
+                Assert.False(close.Wait(500));
+            }
+            close.Wait();
         }
 
         [Fact]
