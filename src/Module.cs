@@ -565,12 +565,16 @@ internal partial class Module
 
             if (((int)pdfPage) != 0)
             {
-                Atalasoft.Imaging.IxvedexImage ixvedexImage = gl(h, pdfPage, smoothingMode, resolution);
-
-                // The page is closed only after the image has been built from it, and the image is
-                // returned afterwards.
-                FPDF_ClosePage(pdfPage);
-                return ixvedexImage;
+                // The page is closed only after the image has been built from it, or building it
+                // has thrown, and the image is returned afterwards.
+                try
+                {
+                    return gl(h, pdfPage, smoothingMode, resolution);
+                }
+                finally
+                {
+                    FPDF_ClosePage(pdfPage);
+                }
             }
             return null;
         }
