@@ -108,7 +108,9 @@ namespace Atalasoft.Imaging.Codec.Pdf
         }
     }
 
-    /// <summary>The engine's stream-document wrapper; Module.ha() gives its one instance.</summary>
+    /// <summary>
+    /// The engine's stream-document wrapper; Module.GetStreamLibrary() gives its one instance.
+    /// </summary>
     internal struct FoxitStreamLibrary { }
 
     /// <summary>Holds the address of a bitmap handle slot (Module.ConstructBitmapGuard).</summary>

@@ -348,7 +348,7 @@ internal partial class Module
 
     /// <summary>
     /// The target receives the same pointer-sized value as the source, and that value is then
-    /// passed to fa.
+    /// passed to AddLocaleReference.
     /// </summary>
     [SpecialName]
     public static unsafe std.locale* ConstructLocale(std.locale* h, std.locale* _Right)
@@ -356,7 +356,7 @@ internal partial class Module
         int _Tmp = *(int*)_Right;
 
         *(int*)h = _Tmp;
-        fa(_Tmp);
+        AddLocaleReference(_Tmp);
         return h;
     }
 
@@ -370,7 +370,7 @@ internal partial class Module
         *(int*)(((byte*)h) + 24) = 15;
         *(int*)(((byte*)h) + 20) = 0;
         *(sbyte*)(((byte*)h) + 4) = (sbyte)0;
-        fe(h, _Right, (uint)0, uint.MaxValue);
+        AssignString(h, _Right, (uint)0, uint.MaxValue);
         return h;
     }
 
@@ -476,36 +476,36 @@ internal partial class Module
 
     /// <summary>
     /// The handle h is not used. The call goes through the stream-library wrapper obtained from
-    /// ha(), which takes the shared lock.
+    /// GetStreamLibrary(), which takes the shared lock.
     /// </summary>
     public static unsafe void CloseDocument(Atalasoft.Imaging.Codec.Pdf.FoxitLibrary* h, void* pdf)
     {
-        StreamCloseDocument(ha(), pdf);
+        StreamCloseDocument(GetStreamLibrary(), pdf);
     }
 
     public static unsafe void* LoadPage(Atalasoft.Imaging.Codec.Pdf.FoxitLibrary* h, void* pdf, int frameIndex)
     {
-        return StreamLoadPage(ha(), pdf, frameIndex);
+        return StreamLoadPage(GetStreamLibrary(), pdf, frameIndex);
     }
 
     public static unsafe void ClosePage(Atalasoft.Imaging.Codec.Pdf.FoxitLibrary* h, void* pdfPage)
     {
-        StreamClosePage(ha(), pdfPage);
+        StreamClosePage(GetStreamLibrary(), pdfPage);
     }
 
     public static unsafe int GetPageCount(Atalasoft.Imaging.Codec.Pdf.FoxitLibrary* h, void* pdf)
     {
-        return StreamGetPageCount(ha(), pdf);
+        return StreamGetPageCount(GetStreamLibrary(), pdf);
     }
 
     public static unsafe double GetPageWidth(Atalasoft.Imaging.Codec.Pdf.FoxitLibrary* h, void* pdfPage)
     {
-        return StreamGetPageWidth(ha(), pdfPage);
+        return StreamGetPageWidth(GetStreamLibrary(), pdfPage);
     }
 
     public static unsafe double GetPageHeight(Atalasoft.Imaging.Codec.Pdf.FoxitLibrary* h, void* pdfPage)
     {
-        return StreamGetPageHeight(ha(), pdfPage);
+        return StreamGetPageHeight(GetStreamLibrary(), pdfPage);
     }
 
     /// <summary>
@@ -541,8 +541,8 @@ internal partial class Module
     {
         double height, width;
 
-        width = StreamGetPageWidth(ha(), pdfPage);
-        height = StreamGetPageHeight(ha(), pdfPage);
+        width = StreamGetPageWidth(GetStreamLibrary(), pdfPage);
+        height = StreamGetPageHeight(GetStreamLibrary(), pdfPage);
         double res = (double)resolution;
 
         *w = (int)((res * width) * (1.0 / 72));
@@ -569,7 +569,7 @@ internal partial class Module
                 // has thrown, and the image is returned afterwards.
                 try
                 {
-                    return gl(h, pdfPage, smoothingMode, resolution);
+                    return RenderLoadedPage(h, pdfPage, smoothingMode, resolution);
                 }
                 finally
                 {
@@ -774,7 +774,7 @@ internal partial class Module
 
     public static unsafe std.c* Append(std.c* h, sbyte _Ch)
     {
-        return hk(h, 1, _Ch);
+        return Append(h, 1, _Ch);
     }
 
     [SpecialName]
@@ -858,7 +858,7 @@ internal partial class Module
     {
         uint _Count = strlen(_Ptr);
 
-        return fe(h, _Ptr, _Count);
+        return AssignString(h, _Ptr, _Count);
     }
 
     public static unsafe std.m.iterator* Begin(std.m* h, std.m.iterator* _Iter)
@@ -913,10 +913,11 @@ internal partial class Module
         else
         {
             // 1073741823 is the largest count whose size in bytes, count * 4 = 4294967292, still
-            // fits in a uint. Larger counts are passed to ir before anything is allocated.
+            // fits in a uint. Larger counts are passed to ThrowVectorLengthError before anything
+            // is allocated.
             if (1073741823U < _Capacity)
             {
-                ir(h);
+                ThrowVectorLengthError(h);
             }
             uint h1;
             int ptr;
@@ -1042,7 +1043,7 @@ internal partial class Module
         *(int*)(((byte*)h) + 20) = 0;
         *(sbyte*)(((byte*)h) + 4) = (sbyte)0;
         uint _Count = strlen(_Ptr);
-        fe(h, _Ptr, _Count);
+        AssignString(h, _Ptr, _Count);
         return h;
     }
 
@@ -1137,7 +1138,7 @@ internal partial class Module
     /// <summary>
     /// The one stream-library wrapper that the document and page calls go through.
     /// </summary>
-    public static unsafe Atalasoft.Imaging.Codec.Pdf.FoxitStreamLibrary* ha()
+    public static unsafe Atalasoft.Imaging.Codec.Pdf.FoxitStreamLibrary* GetStreamLibrary()
     {
         return s_streamLibrary;
     }
@@ -1146,7 +1147,7 @@ internal partial class Module
     /// Renders the loaded page into a new 24-bit image at the resolution: white where the page is
     /// empty, its annotations drawn. The caller holds the shared lock.
     /// </summary>
-    public static unsafe Atalasoft.Imaging.IxvedexImage gl(Atalasoft.Imaging.Codec.Pdf.FoxitLibrary* h, void* pdfPage, System.Drawing.Drawing2D.SmoothingMode smoothingMode, int resolution)
+    public static unsafe Atalasoft.Imaging.IxvedexImage RenderLoadedPage(Atalasoft.Imaging.Codec.Pdf.FoxitLibrary* h, void* pdfPage, System.Drawing.Drawing2D.SmoothingMode smoothingMode, int resolution)
     {
         int width, height;
         GetPageSizeInPixels(h, pdfPage, resolution, &width, &height);
@@ -1166,7 +1167,7 @@ internal partial class Module
     /// <summary>
     /// Takes a reference on the locale implementation at _Ptr, whose count is at offset 4.
     /// </summary>
-    public static unsafe void fa(int _Ptr)
+    public static unsafe void AddLocaleReference(int _Ptr)
     {
         if (_Ptr != 0)
         {
@@ -1177,21 +1178,21 @@ internal partial class Module
     /// <summary>
     /// Assigns _Count characters of _Right from offset _Roff on, or as many as it has.
     /// </summary>
-    public static unsafe std.c* fe(std.c* h, std.c* _Right, uint _Roff, uint _Count)
+    public static unsafe std.c* AssignString(std.c* h, std.c* _Right, uint _Roff, uint _Count)
     {
         uint size = Size(_Right);
         if (size < _Roff)
         {
             ThrowOutOfRange((std._String_base*)h);
         }
-        return fe(h, MyPtr(_Right) + _Roff, System.Math.Min(_Count, size - _Roff));
+        return AssignString(h, MyPtr(_Right) + _Roff, System.Math.Min(_Count, size - _Roff));
     }
 
     /// <summary>
     /// Assigns _Count characters from _Ptr. More than the capacity take a new heap block of that
     /// size, filled before the old one is freed, so _Ptr may lie inside the string itself.
     /// </summary>
-    public static unsafe std.c* fe(std.c* h, sbyte* _Ptr, uint _Count)
+    public static unsafe std.c* AssignString(std.c* h, sbyte* _Ptr, uint _Count)
     {
         if ((uint)*(int*)(((byte*)h) + 24) < _Count)
         {
@@ -1213,7 +1214,7 @@ internal partial class Module
     /// <summary>
     /// Appends _Count copies of _Ch.
     /// </summary>
-    public static unsafe std.c* hk(std.c* h, uint _Count, sbyte _Ch)
+    public static unsafe std.c* Append(std.c* h, uint _Count, sbyte _Ch)
     {
         uint size = Size(h);
         sbyte* block = AllocateChars((std.j*)h, size + _Count);
@@ -1222,7 +1223,7 @@ internal partial class Module
         {
             block[size + i] = _Ch;
         }
-        fe(h, block, size + _Count);
+        AssignString(h, block, size + _Count);
         DeallocateChars((std.j*)h, block, size + _Count);
         return h;
     }
@@ -1230,7 +1231,7 @@ internal partial class Module
     /// <summary>
     /// A vector asked for more elements than it can hold.
     /// </summary>
-    public static unsafe void ir(std.m* h)
+    public static unsafe void ThrowVectorLengthError(std.m* h)
     {
         throw new System.InvalidOperationException("vector<T> too long");
     }
