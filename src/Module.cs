@@ -318,7 +318,7 @@ internal partial class Module
     }
 
     [SpecialName]
-    public static unsafe std.a* CopyAllocator(std.a* h, std.a* _Right)
+    public static unsafe std.allocator* CopyAllocator(std.allocator* h, std.allocator* _Right)
     {
         return h;
     }
@@ -365,7 +365,7 @@ internal partial class Module
     /// The range 0 to uint.MaxValue asks for the whole of the source.
     /// </summary>
     [SpecialName]
-    public static unsafe std.c* ConstructString(std.c* h, std.c* _Right)
+    public static unsafe std.basic_string* ConstructString(std.basic_string* h, std.basic_string* _Right)
     {
         *(int*)(((byte*)h) + 24) = 15;
         *(int*)(((byte*)h) + 20) = 0;
@@ -374,12 +374,12 @@ internal partial class Module
         return h;
     }
 
-    public static unsafe uint Size(std.c* h)
+    public static unsafe uint Size(std.basic_string* h)
     {
         return (uint)*(int*)(((byte*)h) + 20);
     }
 
-    public static unsafe sbyte* CStr(std.c* h)
+    public static unsafe sbyte* CStr(std.basic_string* h)
     {
         int h1;
 
@@ -398,18 +398,18 @@ internal partial class Module
     }
 
     [SpecialName]
-    public static unsafe std.k* ConstructStringValue(std.k* h, std.j* _Al)
+    public static unsafe std._String_val* ConstructStringValue(std._String_val* h, std.char_allocator* _Al)
     {
         return h;
     }
 
     [SpecialName]
-    public static unsafe std.j* ConstructCharAllocator(std.j* h, std.j* _Right)
+    public static unsafe std.char_allocator* ConstructCharAllocator(std.char_allocator* h, std.char_allocator* _Right)
     {
         return h;
     }
 
-    public static unsafe sbyte* Data(std.c* h)
+    public static unsafe sbyte* Data(std.basic_string* h)
     {
         int h1;
 
@@ -424,22 +424,22 @@ internal partial class Module
         return (sbyte*)h1;
     }
 
-    public static unsafe void DeallocateChars(std.j* h, sbyte* _Ptr, uint _Count)
+    public static unsafe void DeallocateChars(std.char_allocator* h, sbyte* _Ptr, uint _Count)
     {
         delete(_Ptr);
     }
 
-    public static unsafe uint MaxSize(std.c* h)
+    public static unsafe uint MaxSize(std.basic_string* h)
     {
         return uint.MaxValue - 1;
     }
 
-    public static unsafe sbyte* AllocateChars(std.j* h, uint _Count)
+    public static unsafe sbyte* AllocateChars(std.char_allocator* h, uint _Count)
     {
         return (sbyte*)@new(_Count);
     }
 
-    public static unsafe uint CharAllocatorMaxSize(std.j* h)
+    public static unsafe uint CharAllocatorMaxSize(std.char_allocator* h)
     {
         return uint.MaxValue;
     }
@@ -634,7 +634,7 @@ internal partial class Module
         throw new Atalasoft.Imaging.IncompatiblePixelFormatException();
     }
 
-    public static unsafe void Tidy(std.c* h)
+    public static unsafe void Tidy(std.basic_string* h)
     {
         // Only a heap buffer is freed, because the inline buffer is part of the object. The reset
         // then restores the empty state: capacity 15, size 0 and a terminator in the inline
@@ -648,7 +648,7 @@ internal partial class Module
         *(sbyte*)(((byte*)h) + 4) = (sbyte)0;
     }
 
-    public static unsafe sbyte* MyPtr(std.c* h)
+    public static unsafe sbyte* MyPtr(std.basic_string* h)
     {
         int h1;
 
@@ -764,7 +764,7 @@ internal partial class Module
     /// then return the inline buffer, which reads as an empty C string.
     /// </summary>
     [SpecialName]
-    public static unsafe std.c* ConstructString(std.c* h)
+    public static unsafe std.basic_string* ConstructString(std.basic_string* h)
     {
         *(int*)(((byte*)h) + 24) = 15;
         *(int*)(((byte*)h) + 20) = 0;
@@ -772,13 +772,13 @@ internal partial class Module
         return h;
     }
 
-    public static unsafe std.c* Append(std.c* h, sbyte _Ch)
+    public static unsafe std.basic_string* Append(std.basic_string* h, sbyte _Ch)
     {
         return Append(h, 1, _Ch);
     }
 
     [SpecialName]
-    public static unsafe std.j* ConstructCharAllocator(std.j* h)
+    public static unsafe std.char_allocator* ConstructCharAllocator(std.char_allocator* h)
     {
         return h;
     }
@@ -791,14 +791,14 @@ internal partial class Module
     public static unsafe sbyte* LogicErrorWhat(std.logic_error* h)
     {
         // The message text is a string object stored at offset 8 of the logic_error.
-        return CStr((std.c*)(((byte*)h) + 8));
+        return CStr((std.basic_string*)(((byte*)h) + 8));
     }
 
     /// <summary>
     /// The buffer is freed and all three slots are zeroed. When bit 0 of i is set, the vector
     /// object itself is also deleted, and the returned pointer must then not be used.
     /// </summary>
-    public static unsafe void* DeleteVector(std.m* h, uint i)
+    public static unsafe void* DeleteVector(std.vector* h, uint i)
     {
         uint h1 = (uint)*(int*)(((byte*)h) + 4);
         if (h1 != 0)
@@ -819,7 +819,7 @@ internal partial class Module
     /// Zeroing the slots after the delete leaves a vector that reads as empty, so calling this
     /// again does not free the same block twice.
     /// </summary>
-    public static unsafe void DestroyVector(std.m* h)
+    public static unsafe void DestroyVector(std.vector* h)
     {
         uint h1 = (uint)*(int*)(((byte*)h) + 4);
         if (h1 != 0)
@@ -835,7 +835,7 @@ internal partial class Module
     /// The size is (last - first) / 4, because elements are 4-byte pointers; 0x1000 and 0x1010 give
     /// 4. A null first pointer means no buffer, so the size is 0.
     /// </summary>
-    public static unsafe uint VectorSize(std.m* h)
+    public static unsafe uint VectorSize(std.vector* h)
     {
         uint h1 = (uint)*(int*)(((byte*)h) + 4);
         int ptr;
@@ -854,20 +854,20 @@ internal partial class Module
     /// <summary>
     /// The length comes from strlen, so _Ptr must be a zero-terminated string.
     /// </summary>
-    public static unsafe std.c* AssignString(std.c* h, sbyte* _Ptr)
+    public static unsafe std.basic_string* AssignString(std.basic_string* h, sbyte* _Ptr)
     {
         uint _Count = strlen(_Ptr);
 
         return AssignString(h, _Ptr, _Count);
     }
 
-    public static unsafe std.m.iterator* Begin(std.m* h, std.m.iterator* _Iter)
+    public static unsafe std.vector.iterator* Begin(std.vector* h, std.vector.iterator* _Iter)
     {
         *(int*)_Iter = *(int*)(((byte*)h) + 4);
         return _Iter;
     }
 
-    public static unsafe void TidyVector(std.m* h)
+    public static unsafe void TidyVector(std.vector* h)
     {
         uint h1 = (uint)*(int*)(((byte*)h) + 4);
         if (h1 != 0)
@@ -880,18 +880,18 @@ internal partial class Module
     }
 
     [SpecialName]
-    public static unsafe std.ab* ConstructVectorValue(std.ab* h, std.aa* _Al)
+    public static unsafe std._Vector_val* ConstructVectorValue(std._Vector_val* h, std.pointer_allocator* _Al)
     {
         return h;
     }
 
     [SpecialName]
-    public static unsafe std.aa* ConstructPointerAllocator(std.aa* h)
+    public static unsafe std.pointer_allocator* ConstructPointerAllocator(std.pointer_allocator* h)
     {
         return h;
     }
 
-    public static unsafe void** Dereference(std.m.iterator* h)
+    public static unsafe void** Dereference(std.vector.iterator* h)
     {
         return (void**)(*(int*)h);
     }
@@ -901,7 +901,7 @@ internal partial class Module
     /// with an empty, freeable vector.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    public static unsafe bool Buy(std.m* h, uint _Capacity)
+    public static unsafe bool Buy(std.vector* h, uint _Capacity)
     {
         *(int*)(((byte*)h) + 4) = 0;
         *(int*)(((byte*)h) + 8) = 0;
@@ -933,32 +933,32 @@ internal partial class Module
         }
     }
 
-    public static unsafe void Destroy(std.m* h, void** _First, void** _Last)
+    public static unsafe void Destroy(std.vector* h, void** _First, void** _Last)
     {
     }
 
-    public static unsafe void** FillElements(std.m* h, void** _Ptr, uint _Count, void** _Val)
+    public static unsafe void** FillElements(std.vector* h, void** _Ptr, uint _Count, void** _Val)
     {
         std._Scalar_ptr_iterator_tag _Secret = default(std._Scalar_ptr_iterator_tag);
 
-        UninitializedFill((void**)_Ptr, _Count, _Val, (std.aa*)h, _Secret);
+        UninitializedFill((void**)_Ptr, _Count, _Val, (std.pointer_allocator*)h, _Secret);
         // Count * 4 / 4 equals count, so the returned pointer is one past the last element filled.
         return _Ptr + (_Count * 4 / 4);
     }
 
     [SpecialName]
-    public static unsafe std.aa* ConstructPointerAllocator(std.aa* h, std.aa* _Right)
+    public static unsafe std.pointer_allocator* ConstructPointerAllocator(std.pointer_allocator* h, std.pointer_allocator* _Right)
     {
         return h;
     }
 
-    public static unsafe void DeallocatePointers(std.aa* h, void** _Ptr, uint _Count)
+    public static unsafe void DeallocatePointers(std.pointer_allocator* h, void** _Ptr, uint _Count)
     {
         delete(_Ptr);
     }
 
     [SpecialName]
-    public static unsafe std.m.iterator* ConstructIterator(std.m.iterator* h, void** _Ptr)
+    public static unsafe std.vector.iterator* ConstructIterator(std.vector.iterator* h, void** _Ptr)
     {
         *(int*)h = (int)_Ptr;
         return h;
@@ -968,31 +968,31 @@ internal partial class Module
     /// The offset counts elements, so it is shifted left by 2 to get bytes; an offset of 3 moves
     /// the iterator 12 bytes.
     /// </summary>
-    public static unsafe std.m.iterator* Advance(std.m.iterator* h, int _Off)
+    public static unsafe std.vector.iterator* Advance(std.vector.iterator* h, int _Off)
     {
         *(int*)h = (*(int*)h) + (_Off << 2);
         return h;
     }
 
-    public static unsafe void** DereferenceConst(std.m.const_iterator* h)
+    public static unsafe void** DereferenceConst(std.vector.const_iterator* h)
     {
         return (void**)(*(int*)h);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    public static unsafe bool Inside(std.c* h, sbyte* _Ptr)
+    public static unsafe bool Inside(std.basic_string* h, sbyte* _Ptr)
     {
-        std.c* _Mybuf;
+        std.basic_string* _Mybuf;
         int h1;
         uint h2 = (uint)*(int*)(((byte*)h) + 24);
         if (16 <= h2)
         {
-            _Mybuf = (std.c*)(((byte*)h) + 4);
+            _Mybuf = (std.basic_string*)(((byte*)h) + 4);
             h1 = *(int*)_Mybuf;
         }
         else
         {
-            _Mybuf = (std.c*)(((byte*)h) + 4);
+            _Mybuf = (std.basic_string*)(((byte*)h) + 4);
             h1 = (int)_Mybuf;
         }
         if ((nuint)_Ptr >= (uint)h1)
@@ -1011,7 +1011,7 @@ internal partial class Module
         return false;
     }
 
-    public static unsafe uint VectorMaxSize(std.m* h)
+    public static unsafe uint VectorMaxSize(std.vector* h)
     {
         return 1073741823;
     }
@@ -1020,13 +1020,13 @@ internal partial class Module
     /// The count is shifted left by 2 to get bytes; a count above 1073741823 would exceed the range
     /// of a uint.
     /// </summary>
-    public static unsafe void** AllocatePointers(std.aa* h, uint _Count)
+    public static unsafe void** AllocatePointers(std.pointer_allocator* h, uint _Count)
     {
         return (void**)@new(_Count << 2);
     }
 
     [SpecialName]
-    public static unsafe std.m.const_iterator* ConstructConstIterator(std.m.const_iterator* h, void** _Ptr)
+    public static unsafe std.vector.const_iterator* ConstructConstIterator(std.vector.const_iterator* h, void** _Ptr)
     {
         *(int*)h = (int)_Ptr;
         return h;
@@ -1037,7 +1037,7 @@ internal partial class Module
     /// be zero-terminated.
     /// </summary>
     [SpecialName]
-    public static unsafe std.c* ConstructString(std.c* h, sbyte* _Ptr)
+    public static unsafe std.basic_string* ConstructString(std.basic_string* h, sbyte* _Ptr)
     {
         *(int*)(((byte*)h) + 24) = 15;
         *(int*)(((byte*)h) + 20) = 0;
@@ -1047,16 +1047,16 @@ internal partial class Module
         return h;
     }
 
-    public static unsafe uint PointerAllocatorMaxSize(std.aa* h)
+    public static unsafe uint PointerAllocatorMaxSize(std.pointer_allocator* h)
     {
         return 1073741823;
     }
 
-    public static unsafe void DestroyRange(void** _First, void** _Last, std.aa* _Al)
+    public static unsafe void DestroyRange(void** _First, void** _Last, std.pointer_allocator* _Al)
     {
     }
 
-    public static unsafe void UninitializedFill(void** _First, uint _Count, void** _Val, std.aa* _Al)
+    public static unsafe void UninitializedFill(void** _First, uint _Count, void** _Val, std.pointer_allocator* _Al)
     {
         std._Scalar_ptr_iterator_tag _Secret = default(std._Scalar_ptr_iterator_tag);
 
@@ -1075,7 +1075,7 @@ internal partial class Module
         return _Result;
     }
 
-    public static unsafe void DestroyRange(void** _First, void** _Last, std.aa* _Al, std._Scalar_ptr_iterator_tag _Category)
+    public static unsafe void DestroyRange(void** _First, void** _Last, std.pointer_allocator* _Al, std._Scalar_ptr_iterator_tag _Category)
     {
     }
 
@@ -1083,7 +1083,7 @@ internal partial class Module
     /// A count of 0 writes nothing. Each step copies one 4-byte value and moves on 4 bytes, so
     /// exactly count slots are written.
     /// </summary>
-    public static unsafe void UninitializedFill(void** _First, uint _Count, void** _Val, std.aa* _Al, std._Scalar_ptr_iterator_tag _Category)
+    public static unsafe void UninitializedFill(void** _First, uint _Count, void** _Val, std.pointer_allocator* _Al, std._Scalar_ptr_iterator_tag _Category)
     {
         if (0 < _Count)
         {
@@ -1178,7 +1178,7 @@ internal partial class Module
     /// <summary>
     /// Assigns _Count characters of _Right from offset _Roff on, or as many as it has.
     /// </summary>
-    public static unsafe std.c* AssignString(std.c* h, std.c* _Right, uint _Roff, uint _Count)
+    public static unsafe std.basic_string* AssignString(std.basic_string* h, std.basic_string* _Right, uint _Roff, uint _Count)
     {
         uint size = Size(_Right);
         if (size < _Roff)
@@ -1192,11 +1192,11 @@ internal partial class Module
     /// Assigns _Count characters from _Ptr. More than the capacity take a new heap block of that
     /// size, filled before the old one is freed, so _Ptr may lie inside the string itself.
     /// </summary>
-    public static unsafe std.c* AssignString(std.c* h, sbyte* _Ptr, uint _Count)
+    public static unsafe std.basic_string* AssignString(std.basic_string* h, sbyte* _Ptr, uint _Count)
     {
         if ((uint)*(int*)(((byte*)h) + 24) < _Count)
         {
-            sbyte* block = AllocateChars((std.j*)h, _Count + 1);
+            sbyte* block = AllocateChars((std.char_allocator*)h, _Count + 1);
             MoveChars(block, _Ptr, _Count);
             Tidy(h);
             *(int*)(((byte*)h) + 4) = (int)block;
@@ -1214,24 +1214,24 @@ internal partial class Module
     /// <summary>
     /// Appends _Count copies of _Ch.
     /// </summary>
-    public static unsafe std.c* Append(std.c* h, uint _Count, sbyte _Ch)
+    public static unsafe std.basic_string* Append(std.basic_string* h, uint _Count, sbyte _Ch)
     {
         uint size = Size(h);
-        sbyte* block = AllocateChars((std.j*)h, size + _Count);
+        sbyte* block = AllocateChars((std.char_allocator*)h, size + _Count);
         MoveChars(block, MyPtr(h), size);
         for (uint i = 0; i < _Count; i++)
         {
             block[size + i] = _Ch;
         }
         AssignString(h, block, size + _Count);
-        DeallocateChars((std.j*)h, block, size + _Count);
+        DeallocateChars((std.char_allocator*)h, block, size + _Count);
         return h;
     }
 
     /// <summary>
     /// A vector asked for more elements than it can hold.
     /// </summary>
-    public static unsafe void ThrowVectorLengthError(std.m* h)
+    public static unsafe void ThrowVectorLengthError(std.vector* h)
     {
         throw new System.InvalidOperationException("vector<T> too long");
     }

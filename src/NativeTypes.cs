@@ -12,23 +12,23 @@ namespace std
     internal struct _Timevec { }
     internal struct _Scalar_ptr_iterator_tag { }
     /// <summary>The allocator of std::string.</summary>
-    internal struct a { }
+    internal struct allocator { }
     /// <summary>std::string.</summary>
-    internal struct c { }
+    internal struct basic_string { }
     /// <summary>The character allocator.</summary>
-    internal struct j { }
+    internal struct char_allocator { }
     /// <summary>The string value base.</summary>
-    internal struct k { }
+    internal struct _String_val { }
     /// <summary>std::vector of pointers.</summary>
-    internal struct m
+    internal struct vector
     {
         internal struct iterator { }
         internal struct const_iterator { }
     }
     /// <summary>The pointer allocator.</summary>
-    internal struct aa { }
+    internal struct pointer_allocator { }
     /// <summary>The vector value base.</summary>
-    internal struct ab { }
+    internal struct _Vector_val { }
 }
 
 /// <summary>
