@@ -6,11 +6,11 @@ internal partial class Module
 {
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static unsafe extern void delete(void* p0);
+    public static unsafe extern void delete(void* pointer);
 
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static unsafe extern void* memmove(void* p0, void* p1, uint p2);
+    public static unsafe extern void* memmove(void* destination, void* source, uint count);
 
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
@@ -23,11 +23,11 @@ internal partial class Module
 
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static unsafe extern void* @new(uint p0);
+    public static unsafe extern void* @new(uint size);
 
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static unsafe extern void ThrowLengthError(std._String_base* p0);
+    public static unsafe extern void ThrowLengthError(std._String_base* h);
 
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
@@ -55,12 +55,12 @@ internal partial class Module
 
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static unsafe extern void ThrowOutOfRange(std._String_base* p0);
+    public static unsafe extern void ThrowOutOfRange(std._String_base* h);
 
     [DllImport("pdfium")]
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static unsafe extern void FPDFBitmap_Destroy(void* p0);
+    public static unsafe extern void FPDFBitmap_Destroy(void* bitmap);
 
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
@@ -76,44 +76,44 @@ internal partial class Module
     public static extern uint FPDF_GetLastError();
 
     /// <summary>
-    /// Makes an engine bitmap of width p2 and height p3 in format p4 over the caller's pixels at
-    /// p5, p6 bytes a row, and puts it in *p1.
+    /// Makes an engine bitmap of the width and height in the format over the caller's pixels at
+    /// buffer, stride bytes a row, and puts it in *bitmap.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    public static unsafe bool CreateBitmap(Atalasoft.Imaging.Codec.Pdf.FoxitLibrary* p0, void** p1, int p2, int p3, int p4, void* p5, int p6)
+    public static unsafe bool CreateBitmap(Atalasoft.Imaging.Codec.Pdf.FoxitLibrary* h, void** bitmap, int width, int height, int format, void* buffer, int stride)
     {
-        *p1 = FPDFBitmap_CreateEx(p2, p3, p4, p5, p6);
-        return *p1 != null;
+        *bitmap = FPDFBitmap_CreateEx(width, height, format, buffer, stride);
+        return *bitmap != null;
     }
 
     /// <summary>
-    /// Draws page p1 into the bitmap in *p2, the page's top left corner at (p3, p4) and its size
-    /// p5 x p6 pixels, with the engine's render flags p7. What lies outside the page's crop box is
-    /// drawn too, as far as the bitmap reaches.
+    /// Draws the page into the bitmap in *bitmap, the page's top left corner at (x, y) and its
+    /// size width x height pixels, with the engine's render flags. What lies outside the page's
+    /// crop box is drawn too, as far as the bitmap reaches.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    public static unsafe bool RenderToBitmap(Atalasoft.Imaging.Codec.Pdf.FoxitLibrary* p0, void* p1, void** p2, int p3, int p4, int p5, int p6, int p7)
+    public static unsafe bool RenderToBitmap(Atalasoft.Imaging.Codec.Pdf.FoxitLibrary* h, void* pdfPage, void** bitmap, int x, int y, int width, int height, int flags)
     {
-        float* matrix = stackalloc float[] { (float)(p5 / GetPageWidth(p0, p1)), 0, 0, (float)(p6 / GetPageHeight(p0, p1)), p3, p4 };
-        float* clipping = stackalloc float[] { 0, 0, FPDFBitmap_GetWidth(*p2), FPDFBitmap_GetHeight(*p2) };
-        FPDF_RenderPageBitmapWithMatrix(*p2, p1, matrix, clipping, p7);
-        return *p2 != null;
+        float* matrix = stackalloc float[] { (float)(width / GetPageWidth(h, pdfPage)), 0, 0, (float)(height / GetPageHeight(h, pdfPage)), x, y };
+        float* clipping = stackalloc float[] { 0, 0, FPDFBitmap_GetWidth(*bitmap), FPDFBitmap_GetHeight(*bitmap) };
+        FPDF_RenderPageBitmapWithMatrix(*bitmap, pdfPage, matrix, clipping, flags);
+        return *bitmap != null;
     }
 
     [DllImport("fpdf_stubs")]
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static unsafe extern void FPDF_GetPageBox(void* p0, sbyte* p1, float* p2, float* p3, float* p4, float* p5);
+    public static unsafe extern void FPDF_GetPageBox(void* page, sbyte* boxName, float* left, float* bottom, float* right, float* top);
 
     [DllImport("fpdf_stubs")]
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static unsafe extern int FPDF_IsSingleImagePage(void* p0);
+    public static unsafe extern int FPDF_IsSingleImagePage(void* page);
 
     [DllImport("pdfium", EntryPoint = "FPDFPage_GetRotation")]
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static unsafe extern int FPDF_GetPageRotate(void* p0);
+    public static unsafe extern int FPDF_GetPageRotate(void* page);
 
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
@@ -134,12 +134,12 @@ internal partial class Module
     [DllImport("pdfium")]
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static unsafe extern void FPDF_ClosePage(void* p0);
+    public static unsafe extern void FPDF_ClosePage(void* page);
 
     [DllImport("pdfium")]
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static unsafe extern void* FPDF_LoadPage(void* p0, int p1);
+    public static unsafe extern void* FPDF_LoadPage(void* document, int pageIndex);
 
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
@@ -152,7 +152,7 @@ internal partial class Module
     [DllImport("pdfium")]
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static unsafe extern uint FPDF_GetMetaText(void* p0, sbyte* p1, void* p2, uint p3);
+    public static unsafe extern uint FPDF_GetMetaText(void* document, sbyte* tag, void* buffer, uint length);
 
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
@@ -189,27 +189,27 @@ internal partial class Module
 
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static unsafe extern void FPDF_CloseDocument(void* p0);
+    public static unsafe extern void FPDF_CloseDocument(void* document);
 
     [DllImport("pdfium")]
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static unsafe extern int FPDF_GetPageCount(void* p0);
+    public static unsafe extern int FPDF_GetPageCount(void* document);
 
     [DllImport("pdfium")]
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static unsafe extern double FPDF_GetPageWidth(void* p0);
+    public static unsafe extern double FPDF_GetPageWidth(void* page);
 
     [DllImport("pdfium")]
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static unsafe extern double FPDF_GetPageHeight(void* p0);
+    public static unsafe extern double FPDF_GetPageHeight(void* page);
 
     [DllImport("pdfium")]
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static unsafe extern void* FPDF_LoadCustomDocument(FPDF_FILEACCESS* p0, sbyte* p1);
+    public static unsafe extern void* FPDF_LoadCustomDocument(FPDF_FILEACCESS* fileAccess, sbyte* password);
 
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
@@ -217,7 +217,7 @@ internal partial class Module
 
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static unsafe extern uint strlen(sbyte* p0);
+    public static unsafe extern uint strlen(sbyte* text);
 
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
@@ -234,67 +234,67 @@ internal partial class Module
     [DllImport("pdfium")]
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static unsafe extern void* FPDFBitmap_CreateEx(int p0, int p1, int p2, void* p3, int p4);
+    public static unsafe extern void* FPDFBitmap_CreateEx(int width, int height, int format, void* firstScan, int stride);
 
     [DllImport("pdfium")]
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static unsafe extern int FPDFBitmap_FillRect(void* p0, int p1, int p2, int p3, int p4, uint p5);
+    public static unsafe extern int FPDFBitmap_FillRect(void* bitmap, int left, int top, int width, int height, uint color);
 
     [DllImport("pdfium")]
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static unsafe extern void FPDF_RenderPageBitmapWithMatrix(void* p0, void* p1, float* p2, float* p3, int p4);
+    public static unsafe extern void FPDF_RenderPageBitmapWithMatrix(void* bitmap, void* page, float* matrix, float* clipping, int flags);
 
     [DllImport("pdfium")]
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static unsafe extern int FPDFBitmap_GetFormat(void* p0);
+    public static unsafe extern int FPDFBitmap_GetFormat(void* bitmap);
 
     [DllImport("pdfium")]
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static unsafe extern int FPDFBitmap_GetWidth(void* p0);
+    public static unsafe extern int FPDFBitmap_GetWidth(void* bitmap);
 
     [DllImport("pdfium")]
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static unsafe extern int FPDFBitmap_GetHeight(void* p0);
+    public static unsafe extern int FPDFBitmap_GetHeight(void* bitmap);
 
     [DllImport("pdfium")]
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static unsafe extern int FPDFBitmap_GetStride(void* p0);
+    public static unsafe extern int FPDFBitmap_GetStride(void* bitmap);
 
     [DllImport("pdfium")]
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static unsafe extern void* FPDFBitmap_GetBuffer(void* p0);
+    public static unsafe extern void* FPDFBitmap_GetBuffer(void* bitmap);
 
     [DllImport("pdfium")]
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static unsafe extern int FPDFPage_CountObjects(void* p0);
+    public static unsafe extern int FPDFPage_CountObjects(void* page);
 
     [DllImport("pdfium")]
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static unsafe extern void* FPDFPage_GetObject(void* p0, int p1);
+    public static unsafe extern void* FPDFPage_GetObject(void* page, int index);
 
     [DllImport("pdfium")]
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static unsafe extern int FPDFPageObj_GetType(void* p0);
+    public static unsafe extern int FPDFPageObj_GetType(void* pageObject);
 
     [DllImport("pdfium")]
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static unsafe extern void* FPDFImageObj_GetBitmap(void* p0);
+    public static unsafe extern void* FPDFImageObj_GetBitmap(void* imageObject);
 
     [DllImport("pdfium")]
     [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static unsafe extern int FPDFPageObj_GetMatrix(void* p0, float* p1);
+    public static unsafe extern int FPDFPageObj_GetMatrix(void* pageObject, float* matrix);
 
     public static unsafe sbyte* What(std.exception* h)
     {
