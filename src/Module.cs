@@ -353,10 +353,10 @@ internal partial class Module
     [SpecialName]
     public static unsafe std.locale* ConstructLocale(std.locale* h, std.locale* _Right)
     {
-        int _Tmp = *(int*)_Right;
+        int implementation = *(int*)_Right;
 
-        *(int*)h = _Tmp;
-        AddLocaleReference(_Tmp);
+        *(int*)h = implementation;
+        AddLocaleReference(implementation);
         return h;
     }
 
@@ -369,8 +369,8 @@ internal partial class Module
     {
         *(int*)(((byte*)h) + 24) = 15;
         *(int*)(((byte*)h) + 20) = 0;
-        *(sbyte*)(((byte*)h) + 4) = (sbyte)0;
-        AssignString(h, _Right, (uint)0, uint.MaxValue);
+        *(sbyte*)(((byte*)h) + 4) = 0;
+        AssignString(h, _Right, 0, uint.MaxValue);
         return h;
     }
 
@@ -381,20 +381,20 @@ internal partial class Module
 
     public static unsafe sbyte* CStr(std.basic_string* h)
     {
-        int h1;
+        int buffer;
 
         // A capacity of 16 or more means the characters live in a heap block whose pointer is
         // stored at offset 4. Below that, offset 4 is the inline buffer itself, which holds up to
         // 15 characters plus the terminator.
         if (16 <= (uint)*(int*)(((byte*)h) + 24))
         {
-            h1 = *(int*)(((byte*)h) + 4);
+            buffer = *(int*)(((byte*)h) + 4);
         }
         else
         {
-            h1 = (int)h + 4;
+            buffer = (int)h + 4;
         }
-        return (sbyte*)h1;
+        return (sbyte*)buffer;
     }
 
     [SpecialName]
@@ -411,17 +411,17 @@ internal partial class Module
 
     public static unsafe sbyte* Data(std.basic_string* h)
     {
-        int h1;
+        int buffer;
 
         if (16 <= (uint)*(int*)(((byte*)h) + 24))
         {
-            h1 = *(int*)(((byte*)h) + 4);
+            buffer = *(int*)(((byte*)h) + 4);
         }
         else
         {
-            h1 = (int)h + 4;
+            buffer = (int)h + 4;
         }
-        return (sbyte*)h1;
+        return (sbyte*)buffer;
     }
 
     public static unsafe void DeallocateChars(std.char_allocator* h, sbyte* _Ptr, uint _Count)
@@ -515,7 +515,7 @@ internal partial class Module
     /// </summary>
     public static int ToPixels(double coord, int resolution)
     {
-        return (int)((((double)resolution) * coord) * (1.0 / 72));
+        return (int)((resolution * coord) * (1.0 / 72));
     }
 
     /// <summary>
@@ -525,7 +525,7 @@ internal partial class Module
     /// </summary>
     public static unsafe void BoundsToPixels(System.Drawing.RectangleF bounds, int resolution, int* x, int* y, int* w, int* h)
     {
-        double r = (double)resolution;
+        double r = resolution;
 
         *x = (int)((bounds.Left * r) * (1.0 / 72));
         *y = (int)((bounds.Top * r) * (1.0 / 72));
@@ -537,16 +537,16 @@ internal partial class Module
     /// Width and height are read separately, each under its own lock, then scaled by resolution /
     /// 72 and truncated. A 612 x 792 point page at 150 dpi gives 1275 x 1650 pixels.
     /// </summary>
-    public static unsafe void GetPageSizeInPixels(Atalasoft.Imaging.Codec.Pdf.FoxitLibrary* i, void* pdfPage, int resolution, int* w, int* h)
+    public static unsafe void GetPageSizeInPixels(Atalasoft.Imaging.Codec.Pdf.FoxitLibrary* h, void* pdfPage, int resolution, int* pixelWidth, int* pixelHeight)
     {
         double height, width;
 
         width = StreamGetPageWidth(GetStreamLibrary(), pdfPage);
         height = StreamGetPageHeight(GetStreamLibrary(), pdfPage);
-        double res = (double)resolution;
+        double res = resolution;
 
-        *w = (int)((res * width) * (1.0 / 72));
-        *h = (int)((res * height) * (1.0 / 72));
+        *pixelWidth = (int)((res * width) * (1.0 / 72));
+        *pixelHeight = (int)((res * height) * (1.0 / 72));
     }
 
     /// <summary>
@@ -563,7 +563,7 @@ internal partial class Module
         {
             void* pdfPage = FPDF_LoadPage(pdf, frameIndex);
 
-            if (((int)pdfPage) != 0)
+            if (pdfPage != null)
             {
                 // The page is closed only after the image has been built from it, or building it
                 // has thrown, and the image is returned afterwards.
@@ -645,22 +645,22 @@ internal partial class Module
         }
         *(int*)(((byte*)h) + 24) = 15;
         *(int*)(((byte*)h) + 20) = 0;
-        *(sbyte*)(((byte*)h) + 4) = (sbyte)0;
+        *(sbyte*)(((byte*)h) + 4) = 0;
     }
 
     public static unsafe sbyte* MyPtr(std.basic_string* h)
     {
-        int h1;
+        int buffer;
 
         if (16 <= (uint)*(int*)(((byte*)h) + 24))
         {
-            h1 = *(int*)(((byte*)h) + 4);
+            buffer = *(int*)(((byte*)h) + 4);
         }
         else
         {
-            h1 = (int)h + 4;
+            buffer = (int)h + 4;
         }
-        return (sbyte*)h1;
+        return (sbyte*)buffer;
     }
 
     [SpecialName]
@@ -768,7 +768,7 @@ internal partial class Module
     {
         *(int*)(((byte*)h) + 24) = 15;
         *(int*)(((byte*)h) + 20) = 0;
-        *(sbyte*)(((byte*)h) + 4) = (sbyte)0;
+        *(sbyte*)(((byte*)h) + 4) = 0;
         return h;
     }
 
@@ -798,17 +798,17 @@ internal partial class Module
     /// The buffer is freed and all three slots are zeroed. When bit 0 of i is set, the vector
     /// object itself is also deleted, and the returned pointer must then not be used.
     /// </summary>
-    public static unsafe void* DeleteVector(std.vector* h, uint i)
+    public static unsafe void* DeleteVector(std.vector* h, uint flags)
     {
-        uint h1 = (uint)*(int*)(((byte*)h) + 4);
-        if (h1 != 0)
+        uint first = (uint)*(int*)(((byte*)h) + 4);
+        if (first != 0)
         {
-            delete((void*)h1);
+            delete((void*)first);
         }
         *(int*)(((byte*)h) + 4) = 0;
         *(int*)(((byte*)h) + 8) = 0;
         *(int*)(((byte*)h) + 12) = 0;
-        if ((i & 1) != 0)
+        if ((flags & 1) != 0)
         {
             delete(h);
         }
@@ -821,10 +821,10 @@ internal partial class Module
     /// </summary>
     public static unsafe void DestroyVector(std.vector* h)
     {
-        uint h1 = (uint)*(int*)(((byte*)h) + 4);
-        if (h1 != 0)
+        uint first = (uint)*(int*)(((byte*)h) + 4);
+        if (first != 0)
         {
-            delete((void*)h1);
+            delete((void*)first);
         }
         *(int*)(((byte*)h) + 4) = 0;
         *(int*)(((byte*)h) + 8) = 0;
@@ -837,18 +837,18 @@ internal partial class Module
     /// </summary>
     public static unsafe uint VectorSize(std.vector* h)
     {
-        uint h1 = (uint)*(int*)(((byte*)h) + 4);
-        int ptr;
+        uint first = (uint)*(int*)(((byte*)h) + 4);
+        int size;
 
-        if (h1 == 0)
+        if (first == 0)
         {
-            ptr = 0;
+            size = 0;
         }
         else
         {
-            ptr = (int)((int)(*(int*)(((byte*)h) + 8) - h1) >> 2);
+            size = (int)((int)(*(int*)(((byte*)h) + 8) - first) >> 2);
         }
-        return (uint)ptr;
+        return (uint)size;
     }
 
     /// <summary>
@@ -856,9 +856,7 @@ internal partial class Module
     /// </summary>
     public static unsafe std.basic_string* AssignString(std.basic_string* h, sbyte* _Ptr)
     {
-        uint _Count = strlen(_Ptr);
-
-        return AssignString(h, _Ptr, _Count);
+        return AssignString(h, _Ptr, strlen(_Ptr));
     }
 
     public static unsafe std.vector.iterator* Begin(std.vector* h, std.vector.iterator* _Iter)
@@ -869,10 +867,10 @@ internal partial class Module
 
     public static unsafe void TidyVector(std.vector* h)
     {
-        uint h1 = (uint)*(int*)(((byte*)h) + 4);
-        if (h1 != 0)
+        uint first = (uint)*(int*)(((byte*)h) + 4);
+        if (first != 0)
         {
-            delete((void*)h1);
+            delete((void*)first);
         }
         *(int*)(((byte*)h) + 4) = 0;
         *(int*)(((byte*)h) + 8) = 0;
@@ -919,16 +917,16 @@ internal partial class Module
             {
                 ThrowVectorLengthError(h);
             }
-            uint h1;
-            int ptr;
+            uint bytes;
+            int first;
 
-            h1 = _Capacity * 4;
+            bytes = _Capacity * 4;
             // The first and last pointers both start at the new block, and the end pointer is 4 *
             // capacity bytes past it. A capacity of 3 at address 0x1000 gives an end of 0x100C.
-            ptr = (int)@new(h1);
-            *(int*)(((byte*)h) + 4) = ptr;
-            *(int*)(((byte*)h) + 8) = ptr;
-            *(int*)(((byte*)h) + 12) = (int)(h1 + ptr);
+            first = (int)@new(bytes);
+            *(int*)(((byte*)h) + 4) = first;
+            *(int*)(((byte*)h) + 8) = first;
+            *(int*)(((byte*)h) + 12) = (int)(bytes + first);
             return true;
         }
     }
@@ -939,11 +937,9 @@ internal partial class Module
 
     public static unsafe void** FillElements(std.vector* h, void** _Ptr, uint _Count, void** _Val)
     {
-        std._Scalar_ptr_iterator_tag _Secret = default(std._Scalar_ptr_iterator_tag);
-
-        UninitializedFill((void**)_Ptr, _Count, _Val, (std.pointer_allocator*)h, _Secret);
-        // Count * 4 / 4 equals count, so the returned pointer is one past the last element filled.
-        return _Ptr + (_Count * 4 / 4);
+        UninitializedFill(_Ptr, _Count, _Val, (std.pointer_allocator*)h, default(std._Scalar_ptr_iterator_tag));
+        // The returned pointer is one past the last element filled.
+        return _Ptr + _Count;
     }
 
     [SpecialName]
@@ -983,30 +979,30 @@ internal partial class Module
     public static unsafe bool Inside(std.basic_string* h, sbyte* _Ptr)
     {
         std.basic_string* _Mybuf;
-        int h1;
-        uint h2 = (uint)*(int*)(((byte*)h) + 24);
-        if (16 <= h2)
+        int first;
+        uint capacity = (uint)*(int*)(((byte*)h) + 24);
+        if (16 <= capacity)
         {
             _Mybuf = (std.basic_string*)(((byte*)h) + 4);
-            h1 = *(int*)_Mybuf;
+            first = *(int*)_Mybuf;
         }
         else
         {
             _Mybuf = (std.basic_string*)(((byte*)h) + 4);
-            h1 = (int)_Mybuf;
+            first = (int)_Mybuf;
         }
-        if ((nuint)_Ptr >= (uint)h1)
+        if ((nuint)_Ptr >= (uint)first)
         {
-            int ptr;
-            if (16 <= h2)
+            int begin;
+            if (16 <= capacity)
             {
-                ptr = *(int*)_Mybuf;
+                begin = *(int*)_Mybuf;
             }
             else
             {
-                ptr = (int)_Mybuf;
+                begin = (int)_Mybuf;
             }
-            return (uint)(*(int*)(((byte*)h) + 20) + ptr) > (nuint)_Ptr;
+            return (uint)(*(int*)(((byte*)h) + 20) + begin) > (nuint)_Ptr;
         }
         return false;
     }
@@ -1041,9 +1037,8 @@ internal partial class Module
     {
         *(int*)(((byte*)h) + 24) = 15;
         *(int*)(((byte*)h) + 20) = 0;
-        *(sbyte*)(((byte*)h) + 4) = (sbyte)0;
-        uint _Count = strlen(_Ptr);
-        AssignString(h, _Ptr, _Count);
+        *(sbyte*)(((byte*)h) + 4) = 0;
+        AssignString(h, _Ptr, strlen(_Ptr));
         return h;
     }
 
@@ -1058,9 +1053,7 @@ internal partial class Module
 
     public static unsafe void UninitializedFill(void** _First, uint _Count, void** _Val, std.pointer_allocator* _Al)
     {
-        std._Scalar_ptr_iterator_tag _Secret = default(std._Scalar_ptr_iterator_tag);
-
-        UninitializedFill(_First, _Count, _Val, _Al, _Secret);
+        UninitializedFill(_First, _Count, _Val, _Al, default(std._Scalar_ptr_iterator_tag));
     }
 
     public static unsafe void** AllocatePointerArray(uint _Count, void** _Tag)
@@ -1070,9 +1063,7 @@ internal partial class Module
 
     public static unsafe std._Scalar_ptr_iterator_tag PointerCategory(void** _First, void** _Last)
     {
-        std._Scalar_ptr_iterator_tag _Result = default(std._Scalar_ptr_iterator_tag);
-
-        return _Result;
+        return default(std._Scalar_ptr_iterator_tag);
     }
 
     public static unsafe void DestroyRange(void** _First, void** _Last, std.pointer_allocator* _Al, std._Scalar_ptr_iterator_tag _Category)
@@ -1087,16 +1078,16 @@ internal partial class Module
     {
         if (0 < _Count)
         {
-            uint h;
+            uint remaining;
 
-            h = _Count;
+            remaining = _Count;
             do
             {
                 *(int*)_First = *(int*)_Val;
                 _First = (void**)(((byte*)_First) + 4);
-                h--;
+                remaining--;
             }
-            while (0 < h);
+            while (0 < remaining);
         }
     }
 
@@ -1104,16 +1095,16 @@ internal partial class Module
     {
         if (0 < _Count)
         {
-            uint h;
+            uint remaining;
 
-            h = _Count;
+            remaining = _Count;
             do
             {
                 *(int*)_First = *(int*)_Val;
                 _First = (void**)(((byte*)_First) + 4);
-                h--;
+                remaining--;
             }
-            while (0 < h);
+            while (0 < remaining);
         }
     }
 
@@ -1124,12 +1115,7 @@ internal partial class Module
     /// </summary>
     public static unsafe int ReadStream(void* objectId, uint position, byte* buffer, uint numBytes)
     {
-        System.IntPtr intPtr;
-
-        intPtr = new System.IntPtr((void*)buffer);
-        System.IntPtr intPtr2;
-        intPtr2 = new System.IntPtr((void*)objectId);
-        return Atalasoft.Imaging.Codec.Pdf.StreamAdapter.Read(intPtr2, (int)position, intPtr, (int)numBytes);
+        return Atalasoft.Imaging.Codec.Pdf.StreamAdapter.Read(new System.IntPtr(objectId), (int)position, new System.IntPtr(buffer), (int)numBytes);
     }
 
     private static unsafe Atalasoft.Imaging.Codec.Pdf.FoxitStreamLibrary* s_streamLibrary =
